@@ -1,14 +1,7 @@
 using Dapper.Contrib.Extensions;
 using KantarWinService.Entegre_eirsaliyeler;
-using KantarWinService.Entegre_eirsaliyeler.CombinedEirsaliye.Models;
-using KantarWinService.Entegre_eirsaliyeler.CombinedEirsaliye.Services;
-using KantarWinService.Entegre_eirsaliyeler.Sevkiyat.Model;
 using KantarWinService.Entegre_eirsaliyeler.SovosModel;
-using KantarWinService.Entegre_eirsaliyeler.WinExesWrapper;
-using KantarWinService.Entegre_eirsaliyeler.ZiraatUbba;
-using KantarWinService.Entegre_eirsaliyeler.ZiraatUbbaModel;
 using KantarWinService.Tools;
-using KantarWinService.eceztmutils;
 using KantarWinService.models.akilli;
 using KantarWinService.models.kantar;
 using Newtonsoft.Json;
@@ -25,7 +18,6 @@ using System.Data.SqlClient;
 using System.Net.Http;
 using System.ServiceModel.Activation;
 using System.Security.Policy;
-using static KantarWinService.DAL.KantarDal;
 
 namespace KantarWinService
 {
@@ -99,7 +91,7 @@ namespace KantarWinService
                                 }
 
                                 IRS.belge_tarihi = (DateTime)r.tar2;
-                                IRS.belge_saati = (DateTime)r.saat2;
+                                IRS.belge_saati = r.saat2;
                                 IRS.cari_kodu = r.kodu2;
                                 IRS.cari_ad_unvan = r.mus;
                                 IRS.belge_no = r.mak;
@@ -166,7 +158,7 @@ namespace KantarWinService
                                         // the weighing is still exported.
                                         try
                                         {
-                                            string[] adisoyadsplit = tools.AdSoyadAyir(r.ack3);
+                                            string[] adisoyadsplit = adsoyadayir(r.ack3);
                                             IRS.sofor_ad = adisoyadsplit[0];
                                             IRS.sofor_soyad = adisoyadsplit[1];
                                         }
@@ -418,8 +410,8 @@ namespace KantarWinService
                                     // Both splits are read at index 0 and 1 below. Any exception
                                     // while the model is built is caught per weighing at the outer
                                     // catch, so that weighing is skipped and logged.
-                                    string[] asplit = tools.AdSoyadAyir(r.gel.Trim());
-                                    string[] mslpit = tools.AdSoyadAyir(mfirma.ILGILI.Trim());
+                                    string[] asplit = adsoyadayir(r.gel.Trim());
+                                    string[] mslpit = adsoyadayir(mfirma.ILGILI.Trim());
 
 
                                     mod._vknTckn = txtkantar.specialcode1.Trim();   //firmavkn	
@@ -573,7 +565,7 @@ namespace KantarWinService
 
                                             // Mirrors the sent note and the returned number and
                                             // UUID into a local table. Both cikis_anah and
-                                            // fenmetro_kayit_id hold the weighing's ANAH.
+                                            // vekon_kayit_id hold the weighing's ANAH.
                                             knt_emakedispatch emakiesle = new knt_emakedispatch()
                                             {
                                                 cikis_anah = r.anah,
@@ -604,7 +596,7 @@ namespace KantarWinService
                                                 sevk_yeri_ilce = mod._sevkiyat._ilcesemtadi,
                                                 sevk_yeri_postakodu = mod._sevkiyat._postakodu,
                                                 tarih = DateTime.Now,
-                                                fenmetro_kayit_id = r.anah,
+                                                vekon_kayit_id = r.anah,
                                                 aciklama_1 = guId,
                                                 operator_adi = r.KULLANICIREF
                                             };
@@ -676,6 +668,82 @@ namespace KantarWinService
                 }
 
                 MemoYaz("SovosForiba13 bitti", "", true);
+            }
+        }
+
+        /// <summary>
+        /// At start: brings the partner program's customers and materials in (GetAkilliCariStok).
+        /// </summary>
+        private void UpdateAkilliDB()
+        {
+            if (txtkantar.runfirmaKodu1 == "akilliprogram2025" || txtkantar.runfirmaKodu2 == "akilliprogram2025" || txtkantar.runfirmaKodu3 == "akilliprogram2025")
+            {
+                GetAkilliCariStok();
+            }
+        }
+
+        /// <summary>
+        /// Copies the partner database's customers (tbl_cari) into KNT_FIRMA and its materials
+        /// (tbl_malzeme) into KNT_STOK, inserting or updating by KOD. firma_filtre and stok_filtre,
+        /// when set, keep only that cari_grubu and mlz_grubu.
+        /// </summary>
+        private void GetAkilliCariStok()
+        {
+            if (txtkantar.runfirmaKodu1 != "akilliprogram2025" && txtkantar.runfirmaKodu2 != "akilliprogram2025" && txtkantar.runfirmaKodu3 != "akilliprogram2025") return;
+            try
+            {
+                using (var ekCon = new SqlConnection(Baglan.EkBaglanti()))
+                using (var sqlCon = new SqlConnection(Baglan.connectionString()))
+                {
+                    string firmaFiltre = txtkantar.firma_filtre.Trim(), stokFiltre = txtkantar.stok_filtre.Trim();
+                    var cariler = ekCon.Query("SELECT cari_kodu, cari_ad_unvan, vergi_dairesi, vergi_no, adres, il, ilce, telefon, eposta, yetkili FROM tbl_cari WHERE (@filtre='' OR cari_grubu=@filtre)", new { filtre = firmaFiltre }).ToList();
+                    foreach (var c in cariler)
+                    {
+                        try
+                        {
+                            var firma = sqlCon.QueryFirstOrDefault<KNT_FIRMA>("SELECT TOP 1 * FROM KNT_FIRMA WHERE KOD=@kod", new { kod = (string)c.cari_kodu }) ?? new KNT_FIRMA();
+                            firma.KOD = c.cari_kodu ?? "";
+                            firma.ACK = c.cari_ad_unvan ?? "";
+                            firma.VERGIDAIRE = c.vergi_dairesi ?? "";
+                            firma.VERGINO = c.vergi_no ?? "";
+                            firma.ADR1 = c.adres ?? "";
+                            firma.IL = c.il ?? "";
+                            firma.ILCE = c.ilce ?? "";
+                            firma.TEL = c.telefon ?? "";
+                            firma.EPOSTA = c.eposta ?? "";
+                            firma.ILGILI = c.yetkili ?? "";
+                            if (firma.ANAH == 0) sqlCon.Insert(firma); else sqlCon.Update(firma);
+                        }
+                        catch (Exception ex)
+                        {
+                            MemoYaz("GetAkilliCariStok cari:" + c.cari_kodu, ex.Message, true);
+                        }
+                    }
+                    var malzemeler = ekCon.Query("SELECT ref_no, mlz_kodu, mlz_tanim, mlz_grubu, birim, barkod FROM tbl_malzeme WHERE (@filtre='' OR mlz_grubu=@filtre)", new { filtre = stokFiltre }).ToList();
+                    foreach (var m in malzemeler)
+                    {
+                        try
+                        {
+                            var stok = sqlCon.QueryFirstOrDefault<KNT_STOK>("SELECT TOP 1 * FROM KNT_STOK WHERE KOD=@kod", new { kod = (string)m.mlz_kodu }) ?? new KNT_STOK();
+                            stok.KOD = m.mlz_kodu ?? "";
+                            stok.ACK = m.mlz_tanim ?? "";
+                            stok.REF = Convert.ToInt32(m.ref_no);
+                            stok.ACK2 = m.mlz_grubu ?? "";
+                            stok.BIRIM = m.birim ?? "";
+                            stok.BARKOD1 = m.barkod ?? "";
+                            if (stok.ANAH == 0) sqlCon.Insert(stok); else sqlCon.Update(stok);
+                        }
+                        catch (Exception ex)
+                        {
+                            MemoYaz("GetAkilliCariStok stok:" + m.mlz_kodu, ex.Message, true);
+                        }
+                    }
+                    MemoYaz("GetAkilliCariStok cari:" + cariler.Count + " stok:" + malzemeler.Count, "", true);
+                }
+            }
+            catch (Exception ex)
+            {
+                MemoYaz("GetAkilliCariStok catch:" + ex.Message, "", true);
             }
         }
     }

@@ -1,26 +1,11 @@
 using Dapper;
 using Dapper.Contrib.Extensions;
-using KantarWinService.GibModel.CiceroProxyService;
-using KantarWinService.GibModel.DespatchWebService;
-using KantarWinService.Renbelor;
-using KantarWinService.Entegre_eirsaliyeler.edmOutServices;
-using KantarWinService.Entegre_eirsaliyeler.edmServices;
-using KantarWinService.Entegre_eirsaliyeler.netOutServices;
-using KantarWinService.Entegre_eirsaliyeler.netServices;
 using KantarWinService.models;
 using KantarWinService.models.melrerel;
 using KantarWinService.models.epostaService;
-using KantarWinService.models.gbpk;
 using KantarWinService.models.kantar;
-using KantarWinService.models.moni;
-using KantarWinService.models.wwFlutter;
-using KantarWinService.models.TaslakInvoice;
-using KantarWinService.ProjeServiceReference;
 using KantarWinService.SovosServiceReference;
 using KantarWinService.Tools;
-using LogoApiClient.LogoModel;
-using LogoApiClient.Model;
-using LogoApiClient.Tools;
 using Microsoft.SqlServer.Server;
 using Newtonsoft.Json;
 using System;
@@ -96,8 +81,8 @@ namespace KantarWinService
                                     if (kFirma == null) kFirma = new KNT_FIRMA();
 
                                     //Gön.Firma İlgili ve tedarikçi firma yetkili
-                                    var girilgi = tools.AdSoyadAyir(item_cikis.gel.Trim());
-                                    var firilgi = tools.AdSoyadAyir(kFirma.ILGILI.Trim());
+                                    var girilgi = adsoyadayir(item_cikis.gel.Trim());
+                                    var firilgi = adsoyadayir(kFirma.ILGILI.Trim());
 
                                     _sovosText._vknTckn = txtkantar.specialcode1.Trim();
                                     _sovosText._kullanici = _clientUsername.Trim();
@@ -507,7 +492,7 @@ namespace KantarWinService
             }
             Application.DoEvents();
         }
-        public decimal StrToDecimal(string S, decimal Varsayilan)
+        public decimal StrToDecimal(string S, decimal Varsayilan = 0)
         {
             decimal rs;
             try
@@ -567,7 +552,7 @@ namespace KantarWinService
         /// Convert.ToInt32 returns 0 for a null string instead of throwing, so null gives 0, not
         /// Varsayilan. Text with a decimal point, or out of int range, gives Varsayilan.
         /// </summary>
-        public int StrToInt(string S, int Varsayilan)
+        public int StrToInt(string S, int Varsayilan = 0)
         {
             int rs = 0;
             try

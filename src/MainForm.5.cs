@@ -14,13 +14,7 @@ using Dapper;
 using Dapper.Contrib.Extensions;
 using System.ServiceModel;
 using KantarWinService.models.kantar;
-using KantarWinService.models.asistan;
 using KantarWinService.models.dba;
-using KantarWinService.models.udhb;
-using KantarWinService.models.lp;
-using KantarWinService.models.lp2;
-using KantarWinService.models.lp3;
-using KantarWinService.models.lp5;
 namespace KantarWinService
 {
     public partial class MainForm : Form
@@ -44,7 +38,7 @@ namespace KantarWinService
                 string dbaUrl = (this.txtkantar.dbasystem == "test" ? this.txtkantar.dbaclientsurl_test : this.txtkantar.dbaclientsurl_prod);
                 if (this.txtkantar.dba_ipkamera_aktif == "1")
                 {
-                    dbaDBAExec(guidstr, connection);
+                    dbaDBAExecV2(guidstr, connection);
                     return;
                 }
 

@@ -16,12 +16,48 @@ using KantarWinService.Models.monisap;
 using KantarWinService.Tools;
 using KantarWinService.ServiceReferenceGratis;
 using KantarWinService.models.kantar;
+using KantarWinService.models.epostaService;
+using Newtonsoft.Json;
+using System.Reflection;
 
 namespace KantarWinService
 {
     public partial class MainForm : Form
 
     {
+        private dbKantartxt txtkantar;
+        private eposta eposta = new eposta();
+        private string BuildVersion;
+        private string directoryPath;
+        private string VolumeSerialNumber;
+        // GetInfo runs on the first five-second tick, then hourly (see RunProcess).
+        private bool infoRunOk = true;
+        private DateTime dateCreateDelivery, datelogin, datetimer;
+        private bool CreateDeliveryRun, dbaDBAOk, CheckEmirlerRun;
+        private string infoRunTime = "", wwwTimer = "";
+
+        public MainForm()
+        {
+            InitializeComponent();
+            directoryPath = AppDomain.CurrentDomain.BaseDirectory.TrimEnd('\\', '/');
+            BuildVersion = Assembly.GetExecutingAssembly().GetName().Version.ToString();
+            txtkantar = JsonConvert.DeserializeObject<dbKantartxt>(File.ReadAllText(Path.Combine(directoryPath, "dbKantar.txt")));
+            string epostaFile = Path.Combine(directoryPath, "eposta.txt");
+            if (File.Exists(epostaFile)) eposta = JsonConvert.DeserializeObject<eposta>(File.ReadAllText(epostaFile));
+            VolumeSerialNumber = txtkantar.diskvolumeinteger;
+        }
+
+        private void btnClose_Click(object sender, EventArgs e)
+        {
+            notifyIconPrint.Visible = false;
+            Application.Exit();
+        }
+
+        private void toolStripMenuItem2_Click(object sender, EventArgs e)
+        {
+            notifyIconPrint_DoubleClick(sender, e);
+        }
+
         private void Use_Notify(object sender, EventArgs e)
         {
 
@@ -276,7 +312,7 @@ namespace KantarWinService
             MemoYaz("FetchGetOrders bitti", "", true);
         }
 
-        private void MoniSapCreateDelivery_old()
+        private void MoniSapCreateDelivery()
         {
 
             // Application.DoEvents inside the loop lets timer ticks run while this method is still
@@ -499,7 +535,7 @@ namespace KantarWinService
             MoniSapGetOrders();
         }
 
-        private void MoniSapGetOrders_old()
+        private void MoniSapGetOrders()
         {
             try
             {
@@ -602,7 +638,7 @@ namespace KantarWinService
         }
 
         /// <summary>
-        /// Same delivery pass as MoniSapCreateDelivery_old, logged through the one-argument
+        /// Same delivery pass as MoniSapCreateDelivery, logged through the one-argument
         /// MemoYaz. It writes no start or end line, does not call Start on the timer and does not
         /// run the order pull afterwards.
         /// </summary>

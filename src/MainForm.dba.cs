@@ -773,5 +773,52 @@ namespace KantarWinService
             timerPrint.Enabled = true;
             timerPrint.Start();
         }
+
+        /// <summary>
+        /// The DBA pass of the timer thread. dbaDBAExecV2 hands the camera-less case to dbaDBAExec.
+        /// </summary>
+        private void dbDBARun()
+        {
+            dbaDBAExecV2();
+        }
+
+        /// <summary>
+        /// Runs the command line in runcmd: the program, then its arguments.
+        /// </summary>
+        private void RunCmd()
+        {
+            try
+            {
+                string cmd = txtkantar.runcmd.Trim();
+                if (cmd == "") return;
+                string program = cmd, arguments = "";
+                if (cmd.StartsWith("\""))
+                {
+                    int end = cmd.IndexOf('"', 1);
+                    program = cmd.Substring(1, end - 1);
+                    arguments = cmd.Substring(end + 1).Trim();
+                }
+                else if (cmd.Contains(" "))
+                {
+                    program = cmd.Substring(0, cmd.IndexOf(' '));
+                    arguments = cmd.Substring(cmd.IndexOf(' ') + 1).Trim();
+                }
+                System.Diagnostics.Process.Start(program, arguments);
+            }
+            catch (Exception ex)
+            {
+                MemoYaz("RunCmd hata:" + ex.Message, txtkantar.runcmd, true);
+            }
+        }
+
+        /// <summary>
+        /// The document number in a code-11 answer: the longest run of digits in the message, 0 when there is none.
+        /// </summary>
+        private long GetUDHBOlcumBelgeNo(string mesaj)
+        {
+            string enUzun = System.Text.RegularExpressions.Regex.Matches(mesaj ?? "", "[0-9]+").Cast<System.Text.RegularExpressions.Match>()
+                .Select(m => m.Value).OrderByDescending(v => v.Length).FirstOrDefault() ?? "";
+            return StrTolong(enUzun);
+        }
     }
 }

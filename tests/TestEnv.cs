@@ -1,0 +1,70 @@
+using System;
+using System.Collections.Generic;
+using System.Data.SqlClient;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using System.Net.Sockets;
+using System.Reflection;
+using System.Threading;
+using System.Windows.Forms;
+using Newtonsoft.Json;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace KantarWinService.Tests
+{
+    /// <summary>
+    /// Starts the stand-ins from stubs/ (built by .ci/run) and drives MainForm the way the program joins it.
+    /// </summary>
+    public static class TestEnv
+    {
+        public static readonly string Root = FindRoot();
+        public static readonly string BinDir = AppDomain.CurrentDomain.BaseDirectory.TrimEnd('/');
+        public static readonly string Work = Path.Combine(Path.GetTempPath(), "kantar-tests-" + Process.GetCurrentProcess().Id);
+        private static readonly List<Process> Processes = new List<Process>();
+        public const int SqlPort = 14391;
+        public const string SqlUser = "sa", SqlPassword = "Kantar.123";
+
+        static TestEnv()
+        {
+            Directory.CreateDirectory(Work);
+            AppDomain.CurrentDomain.ProcessExit += (s, e) => { foreach (var p in Processes) try { p.Kill(); } catch { } };
+        }
+
+        private static string FindRoot()
+        {
+            var dir = new DirectoryInfo(AppDomain.CurrentDomain.BaseDirectory);
+            while (!File.Exists(Path.Combine(dir.FullName, "KantarWinService.csproj"))) dir = dir.Parent;
+            return dir.FullName;
+        }
+
+        /// <summary>Runs a built stand-in (stubs/NAME/bin/.../ASSEMBLY.dll) and waits for its port.</summary>
+        public static void StartStub(string name, string assembly, int port, string args)
+        {
+            var dll = Directory.GetFiles(Path.Combine(Root, "stubs", name, "bin"), assembly + ".dll", SearchOption.AllDirectories).First();
+            var p = Process.Start(new ProcessStartInfo("dotnet", "\"" + dll + "\" " + args) { UseShellExecute = false, RedirectStandardOutput = true, RedirectStandardError = true });
+            p.OutputDataReceived += (s, e) => { };
+            p.ErrorDataReceived += (s, e) => { if (e.Data != null) Console.Error.WriteLine(name + ": " + e.Data); };
+            p.BeginOutputReadLine();
+            p.BeginErrorReadLine();
+            Processes.Add(p);
+            for (int i = 0; i < 300; i++)
+            {
+                try { using (var c = new TcpClient("127.0.0.1", port)) return; } catch { Thread.Sleep(100); }
+            }
+            throw new Exception(name + " did not start");
+        }
+
+        public static void Run(string file, string args)
+        {
+            var p = Process.Start(new ProcessStartInfo(file, args) { UseShellExecute = false, RedirectStandardOutput = true, RedirectStandardError = true });
+            string err = p.StandardError.ReadToEnd();
+            p.WaitForExit();
+            if (p.ExitCode != 0) throw new Exception(file + " " + args + ": " + err);
+        }
+
+        public static string Sh(string script) => Path.Combine(Root, "stubs", script);
+    }
+}
