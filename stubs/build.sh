@@ -3,4 +3,4 @@
 set -euo pipefail
 cd "$(dirname "$0")"
 for p in */*.csproj; do dotnet build -nologo -v q "$p" > /dev/null || dotnet build -nologo -v q "$p"; done
-[ -f SapService/bin/sap.pfx ] || sh SapService/makecert.sh "$PWD/SapService/bin/sap.pfx" > /dev/null
+[ -f SapService/bin/sap.pfx ] || sh SapService/makecert.sh "$PWD/SapService/bin/sap.pfx" > /dev/null 2>&1

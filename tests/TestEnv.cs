@@ -66,5 +66,26 @@ namespace KantarWinService.Tests
         }
 
         public static string Sh(string script) => Path.Combine(Root, "stubs", script);
+
+        private static bool databaseUp;
+
+        /// <summary>
+        /// Starts the SQL stand-in on a fresh data folder with the schema and the partner program's tables,
+        /// and points the registry and UDL files at it through the weighbridge program's stand-in.
+        /// </summary>
+        public static void Database()
+        {
+            if (databaseUp) return;
+            string data = Path.Combine(Work, "sql"), sqlServer = Path.Combine(Root, "stubs", "SqlServer", "bin", "Debug", "net10.0", "SqlServer.dll");
+            Run("dotnet", $"\"{sqlServer}\" run --data \"{data}\" --db KANTAR --file \"{Path.Combine(Root, "sql", "kantar.sql")}\"");
+            Run("dotnet", $"\"{sqlServer}\" run --data \"{data}\" --db AKILLI --file \"{Path.Combine(Root, "stubs", "sql", "akilli.sql")}\"");
+            StartStub("SqlServer", "SqlServer", SqlPort, $"serve --port {SqlPort} --data \"{data}\" --user {SqlUser} --password {SqlPassword}");
+            Run("bash", $"\"{Sh("kantarprg/kantarprg.sh")}\" \"{Path.Combine(Work, "kantarprg")}\" {SqlPort} {SqlUser} {SqlPassword} KANTAR AKILLI");
+            databaseUp = true;
+        }
+
+        public static SqlConnection Kantar() { Database(); return new SqlConnection(Baglan.connectionString()); }
+
+        public static SqlConnection Akilli() { Database(); return new SqlConnection(Baglan.EkBaglanti()); }
     }
 }
