@@ -24,7 +24,9 @@ namespace KantarWinService.Tests
         public static readonly string BinDir = AppDomain.CurrentDomain.BaseDirectory.TrimEnd('/');
         public static readonly string Work = Path.Combine(Path.GetTempPath(), "kantar-tests-" + Process.GetCurrentProcess().Id);
         private static readonly List<Process> Processes = new List<Process>();
-        public const int SqlPort = 14391;
+        /// <summary>Stand-ins listen on PortBase + n; KANTAR_TEST_PORTS moves them so that two runs can share a machine.</summary>
+        public static readonly int PortBase = int.TryParse(Environment.GetEnvironmentVariable("KANTAR_TEST_PORTS"), out int b) ? b : 14390;
+        public static readonly int SqlPort = PortBase + 1;
         public const string SqlUser = "sa", SqlPassword = "Kantar.123";
 
         static TestEnv()
