@@ -528,8 +528,8 @@ namespace KantarWinService
             // Six minutes from the start of this pass, e.g. a pass started at 10:00 leaves the
             // gate at 10:06 however long the loop took.
             dateCreateDelivery = timeMor1.AddMinutes(6);
-            timerPrint.Enabled = true;
-            timerPrint.Start();
+            // The pass runs on a worker thread, so the timer is restarted on the form's own thread.
+            BeginInvoke((Action)timerPrint.Start);
 
             // After each delivery pass the order pull runs, whether or not the pass failed.
             MoniSapGetOrders();

@@ -18,6 +18,8 @@ namespace KantarWinService.Tests
             string epostaFile = Path.Combine(TestEnv.BinDir, "eposta.txt");
             if (eposta != null) File.WriteAllText(epostaFile, JsonConvert.SerializeObject(eposta)); else File.Delete(epostaFile);
             Form = (Form)Activator.CreateInstance(typeof(KantarWinService.MainForm));
+            Form.CreateControl();
+            var handle = Form.Handle;
         }
 
         public object Call(string method, params object[] args)
