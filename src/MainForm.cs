@@ -322,19 +322,20 @@ namespace KantarWinService
 
             DateTime timeMor1 = DateTime.Now;
 
-            // Time gate: the pass only goes on while the clock has not passed dateCreateDelivery.
-            // Use_Notify sets it five seconds ahead, and the end of each pass sets it six minutes
-            // after that pass started.
-            if (timeMor1 > dateCreateDelivery)
+            // Time gate: dateCreateDelivery is the earliest start of the next pass. Use_Notify sets
+            // it five seconds ahead, and the end of each pass sets it six minutes after that pass
+            // started. A gated call clears the busy flag so that a later tick can pass.
+            if (timeMor1 < dateCreateDelivery)
             {
+                CreateDeliveryRun = false;
                 MemoYaz("MoniSapCreateDelivery çalışıyor..returned", "", true);
                 Application.DoEvents();
                 return;
             }
 
             timerPrint.Enabled = false;
-            // During the run the gate is moved one day back, so any call that reaches the time
-            // check in the meantime returns.
+            // During the run the gate is moved one day back; a nested call is stopped by the busy
+            // flag above.
             dateCreateDelivery = timeMor1.AddDays(-1);
 
             try

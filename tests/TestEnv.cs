@@ -45,6 +45,7 @@ namespace KantarWinService.Tests
         /// <summary>Runs a built stand-in (stubs/NAME/bin/.../ASSEMBLY.dll) and waits for its port.</summary>
         public static void StartStub(string name, string assembly, int port, string args)
         {
+            if (PortOpen(port)) throw new Exception(name + ": port " + port + " is already in use (a stand-in left from an earlier run?)");
             var dll = Directory.GetFiles(Path.Combine(Root, "stubs", name, "bin"), assembly + ".dll", SearchOption.AllDirectories).First();
             var p = Process.Start(new ProcessStartInfo("dotnet", "\"" + dll + "\" " + args) { UseShellExecute = false, RedirectStandardOutput = true, RedirectStandardError = true });
             p.OutputDataReceived += (s, e) => { };
@@ -52,11 +53,13 @@ namespace KantarWinService.Tests
             p.BeginOutputReadLine();
             p.BeginErrorReadLine();
             Processes.Add(p);
-            for (int i = 0; i < 300; i++)
-            {
-                try { using (var c = new TcpClient("127.0.0.1", port)) return; } catch { Thread.Sleep(100); }
-            }
-            throw new Exception(name + " did not start");
+            for (int i = 0; i < 300 && !PortOpen(port); i++) Thread.Sleep(100);
+            if (!PortOpen(port)) throw new Exception(name + " did not start");
+        }
+
+        private static bool PortOpen(int port)
+        {
+            try { using (new TcpClient("127.0.0.1", port)) return true; } catch { return false; }
         }
 
         public static void Run(string file, string args)
