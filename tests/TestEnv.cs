@@ -32,7 +32,9 @@ namespace KantarWinService.Tests
         static TestEnv()
         {
             Directory.CreateDirectory(Work);
-            AppDomain.CurrentDomain.ProcessExit += (s, e) => { foreach (var p in Processes) try { p.Kill(); } catch { } };
+            EventHandler stop = (s, e) => { foreach (var p in Processes) try { p.Kill(); } catch { } };
+            AppDomain.CurrentDomain.ProcessExit += stop;
+            AppDomain.CurrentDomain.DomainUnload += stop;
         }
 
         private static string FindRoot()
