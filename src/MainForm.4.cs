@@ -262,7 +262,9 @@ namespace KantarWinService
                                         int sonucKodu = 0;
                                         string sonucMesaji = "";
 
-                                        dbaBarkodluBelgeSonuc dbaBarkodluBelgeSonuc = client.edkBarkodluDbaBelgeRaporIndir(appUser, fIsref);
+                                        // The menu runs this on the UI thread, where a WCF call under Mono can hang
+                                        // until its timeout; the call itself goes to a pool thread.
+                                        dbaBarkodluBelgeSonuc dbaBarkodluBelgeSonuc = System.Threading.Tasks.Task.Run(() => client.edkBarkodluDbaBelgeRaporIndir(appUser, fIsref)).GetAwaiter().GetResult();
                                         // When the result is null, the access to barkodluBelge
                                         // below throws, the inner catch logs it, and the row is
                                         // not updated.

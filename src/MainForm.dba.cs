@@ -715,8 +715,9 @@ namespace KantarWinService
                                     {
                                         MemoYaz("send ip  servisYetkiId:[" + yetkiId + "] prm:[" + knt_paramsList.ack1.Trim() + "]  ip:[" + Username + "] ", "", true, false, con);
                                         // ipId is sent empty, and the dialog value Username is
-                                        // passed twice.
-                                        dbaIpTanimlamaSonuc snc = ws.dbaIpTanimlama(wsUser, yetkiId, ipId, Username, Username);
+                                        // passed twice. The call goes to a pool thread: on the UI thread a WCF
+                                        // call under Mono can hang until its timeout.
+                                        dbaIpTanimlamaSonuc snc = System.Threading.Tasks.Task.Run(() => ws.dbaIpTanimlama(wsUser, yetkiId, ipId, Username, Username)).GetAwaiter().GetResult();
                                         MemoYaz("send sonuc :[" + snc.sonucKodu + "]", "", true, false, con);
                                         // Only sonucKodu 0 counts as success; any other code is
                                         // logged with its message.

@@ -11,7 +11,7 @@ namespace KantarWinService.Tests
     public class FlutterTests
     {
         private const string Firma = "TFLUT-FIRMA", Serial = "TFLUT-SERIAL";
-        private static readonly int Port = TestEnv.PortBase + 2;
+        private static readonly int Port = TestEnv.PortBase + 4;
         private static readonly string Folder = Path.Combine(TestEnv.Work, "flutter");
         private static bool up;
 

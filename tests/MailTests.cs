@@ -1,8 +1,6 @@
 using System;
 using System.IO;
 using System.Linq;
-using System.Net;
-using System.Net.Sockets;
 using Dapper;
 using Xunit;
 
@@ -21,8 +19,6 @@ namespace KantarWinService.Tests
             {
                 // The mail server comes from the test host's App.config (system.net/mailSettings/smtp).
                 int port = new System.Net.Mail.SmtpClient().Port;
-                try { var l = new TcpListener(IPAddress.Loopback, port); l.Start(); l.Stop(); }
-                catch (SocketException) { throw new Exception($"port {port} (tests/App.config's mail server) is taken by another process"); }
                 TestEnv.StartStub("SmtpServer", "SmtpStub", port, $"{port} \"{Mail}\" {User} {Password}");
                 smtpUp = true;
             }
