@@ -114,6 +114,11 @@ namespace KantarWinService.Entegre_eirsaliyeler.SovosModel.SovosService
             var client = new DespatchServiceClient("DespatchServicePort", m._clientURL.Trim());
             if (m._clientURL.Trim().StartsWith("https:", StringComparison.OrdinalIgnoreCase) && client.Endpoint.Binding is BasicHttpBinding b)
                 b.Security.Mode = BasicHttpSecurityMode.Transport;
+            // Called on the form's thread (tray menu) the blocking call must not capture its
+            // SynchronizationContext: Mono's HTTP client would post its completion to that blocked
+            // thread and the reply would go unread until the timeout.
+            var context = System.Threading.SynchronizationContext.Current;
+            System.Threading.SynchronizationContext.SetSynchronizationContext(null);
             try
             {
                 var r = f(client);
@@ -124,6 +129,10 @@ namespace KantarWinService.Entegre_eirsaliyeler.SovosModel.SovosService
             {
                 client.Abort();
                 throw;
+            }
+            finally
+            {
+                System.Threading.SynchronizationContext.SetSynchronizationContext(context);
             }
         }
 
