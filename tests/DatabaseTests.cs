@@ -77,32 +77,41 @@ namespace KantarWinService.Tests
         }
 
         [Fact]
-        public void FormLoginChecksBasfUser()
+        public void TrayDoubleClickLetsOnlyBasfUserIn()
         {
             using (var conn = TestEnv.Kantar())
+            using (var f = new FormDriver(Settings()))
             {
                 conn.Execute("DELETE FROM KNT_BASF");
                 conn.Execute("INSERT INTO KNT_BASF (KODU, ADI, DELETED) VALUES ('4711', 'operator', 0), ('999', 'silinen', 1)");
-                Assert.True(Login("operator", "4711"));
-                Assert.False(Login("operator", "1234"));
-                Assert.False(Login("silinen", "999"));
+                f.Form.Show();
+                Assert.False(Login(f, "operator", "1234"));
+                Assert.False(Login(f, "silinen", "999"));
+                Assert.True(Login(f, "operator", "4711"));
+                Assert.True(f.Get<DateTime>("datelogin") > DateTime.Today);
             }
         }
 
-        private static bool Login(string user, string password)
+        /// <summary>Double-clicks the tray icon and answers the login form; true when the main window is shown.</summary>
+        private static bool Login(FormDriver f, string user, string password)
         {
-            using (var form = new FormLogin())
+            var timer = new Timer { Interval = 300 };
+            timer.Tick += (s, e) =>
             {
-                form.Show();
-                form.Controls.Find("txtKullanici", false)[0].Text = user;
-                form.Controls.Find("txtSifre", false)[0].Text = password;
-                var timer = new Timer { Interval = 300 };
-                timer.Tick += (s, e) => { foreach (var box in Application.OpenForms.OfType<Form>().Where(x => x.Modal && x != form).ToList()) box.Close(); };
-                timer.Start();
-                ((Button)form.Controls.Find("btnTamam", false)[0]).PerformClick();
-                timer.Stop();
-                return form.closeResult;
-            }
+                foreach (var box in Application.OpenForms.OfType<Form>().Where(x => x.Modal && !(x is FormLogin)).ToList()) { box.Close(); return; }
+                var login = Application.OpenForms.OfType<FormLogin>().FirstOrDefault();
+                if (login == null) return;
+                var name = login.Controls.Find("txtKullanici", false)[0];
+                // A refused pair leaves the form open after its message: close it as a user would.
+                if (name.Text == user) { login.Close(); return; }
+                name.Text = user;
+                login.Controls.Find("txtSifre", false)[0].Text = password;
+                login.BeginInvoke((Action)((Button)login.Controls.Find("btnTamam", false)[0]).PerformClick);
+            };
+            timer.Start();
+            f.Call("notifyIconPrint_DoubleClick", null, EventArgs.Empty);
+            timer.Stop();
+            return f.Form.Visible;
         }
 
         [Fact]
