@@ -88,6 +88,8 @@ namespace KantarWinService.Tests
             Run("dotnet", $"\"{sqlServer}\" run --data \"{data}\" --db AKILLI --file \"{Path.Combine(Root, "stubs", "sql", "akilli.sql")}\"");
             StartStub("SqlServer", "SqlServer", SqlPort, $"serve --port {SqlPort} --data \"{data}\" --user {SqlUser} --password {SqlPassword}");
             Run("bash", $"\"{Sh("kantarprg/kantarprg.sh")}\" \"{Path.Combine(Work, "kantarprg")}\" {SqlPort} {SqlUser} {SqlPassword} KANTAR AKILLI");
+            // A connection tried before the stand-in was up (the timer's jobs) leaves the pool refusing for a while.
+            SqlConnection.ClearAllPools();
             databaseUp = true;
         }
 
