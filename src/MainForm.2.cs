@@ -303,9 +303,9 @@ namespace KantarWinService
                                         catch (Exception ex)
                                         {
                                             // An error affects only this weighing. Its rows are
-                                            // rolled back, it is logged, and the loop continues
-                                            // with the next weighing.
-                                            transaction.Rollback();
+                                            // rolled back unless the transaction already ended, it
+                                            // is logged, and the loop continues with the next weighing.
+                                            if (transaction.Connection != null) transaction.Rollback();
 
                                             MemoYaz(string.Format("HATA : Irsaliye Plaka:{0}  Mak:{1}  anah:{2} ", r.plk, r.mak, r.anah), ex.Message, true, false, sqlCon);
                                             notifyIconPrint.ShowBalloonTip(2, ex.Message, string.Format("Hatali Plaka:{0}  Mak:{1}  anah:{2}", r.plk, r.mak, r.anah), ToolTipIcon.Error);
@@ -613,7 +613,7 @@ namespace KantarWinService
                                         }
                                         else
                                         {
-                                            outErrMessage = retModel.message;
+                                            outErrMessage = retModel == null ? "Servis yanıt vermedi" : string.IsNullOrWhiteSpace(retModel.message) ? "Durum:" + retModel.status : retModel.message;
                                         }
                                     }
                                     catch (SovosForiba.CheckConnParamException checkerror)

@@ -483,8 +483,10 @@ namespace KantarWinService
                         int result = connection.Execute(sqlInsert, dv);
                     }
                 }
-                catch
-                { }
+                catch (Exception ex)
+                {
+                    MemoYaz("SaveKntParams hata:" + ex.Message, model.grup + " " + model.ack1, true);
+                }
 
             }
             catch
@@ -539,9 +541,9 @@ namespace KantarWinService
             {
                 try
                 {
-                    // When S fails, the fallback is Varsayilan parsed with the thread's current
-                    // culture, not dil. If that fails too, TryParse leaves DateTime.MinValue.
-                    DateTime.TryParse(Varsayilan, out rs);
+                    // When S fails, the fallback is Varsayilan parsed with dil, as above. If that
+                    // fails too, TryParse leaves DateTime.MinValue.
+                    DateTime.TryParse(Varsayilan, currCulture, DateTimeStyles.None, out rs);
                 }
                 catch { }
             }
@@ -719,10 +721,9 @@ namespace KantarWinService
             if (GelenStr == null) GelenStr = "";
             string key = "";
             // Trims, drops single and double quotes, and returns at most MaxLen characters,
-            // trimmed: "ab'cd" with MaxLen 3 gives "abc". Padding happens before the quotes are
-            // removed. It keeps Substring in range only while at least MaxLen characters remain,
-            // so a value up to MaxLen+2 long can lose two quotes at most.
-            GelenStr = GelenStr.Trim().PadRight(MaxLen + 2, ' ').Replace("'", "").Replace("\"", "");
+            // trimmed: "ab'cd" with MaxLen 3 gives "abc". Padding comes after the quotes are
+            // removed, so Substring always stays in range.
+            GelenStr = GelenStr.Trim().Replace("'", "").Replace("\"", "").PadRight(MaxLen + 2, ' ');
             key = GelenStr.Substring(0, MaxLen).Trim();
             return key;
         }

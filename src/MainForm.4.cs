@@ -301,7 +301,12 @@ namespace KantarWinService
                                                         notifyIconPrint.ShowBalloonTip(2, "PDF :" + pdffile, "PDF Geldi", ToolTipIcon.Info);
                                                     }
                                                 }
-                                                catch { }
+                                                catch (Exception ex)
+                                                {
+                                                    // Without the file the row is not marked as downloaded.
+                                                    MemoYaz("HATA: PLAKA NO :" + item.plk.Trim() + " FILE=" + pdffile + " yazılamadı", ex.Message, true, false, cn, 0, item.anah);
+                                                    continue;
+                                                }
 
                                                 #endregion try4
 

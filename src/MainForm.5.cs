@@ -497,10 +497,9 @@ namespace KantarWinService
                                     }
 
                                     Application.DoEvents();
-                                    // This also runs for rows forced to 9 above. In this path the
-                                    // row is never written back, so the in-memory HES=9 is not
-                                    // saved and the row is picked up and re-sent on every run
-                                    // while TAR2 is within the four-day window.
+                                    // This also runs for rows forced to 9 above. A successful
+                                    // update writes HES 1 back, so the row leaves the selection;
+                                    // a failed one stays and is sent again on the next run.
                                     if (c.hes == 9)
                                     {
                                         UdhbDbaService.dbaOlcumBilgileriGuncellemeInput yeniveri = new UdhbDbaService.dbaOlcumBilgileriGuncellemeInput();
@@ -532,6 +531,8 @@ namespace KantarWinService
                                         UdhbDbaService.dbaOlcumBilgileriSonuc sonucDb = wcf.dbaGuncelle(dbauser, yeniveri, c.fIsref);
                                         if (sonucDb.udhbOlcumSonucId > 0)
                                         {
+                                            c.hes = 1;
+                                            db.Update<KNT_CIKIS>(c);
                                             MemoYaz("Line:2620. HES=9 > PLAKA NO :" + c.plk + "  UDHB_ID:" + sonucDb.udhbOlcumSonucId.ToString() + " FILE=" + strFilename + " Tart1=[" + (dArac - konteynerDara).ToString() + "]  guncellendi..", "", true, false, db);
                                             #region "LİMAN SORGUDAKI EDK BARKODLU BELGE RAPOR INDIR"
                                             // BELGEYİ EDK TARAFINDAN YAZDIR BU SATIRLARDAN 

@@ -279,12 +279,12 @@ namespace KantarWinService
                                             }
                                         }
                                     }
-                                    // No camera is used for HES 0. The processed files are looked
-                                    // up by plate and MAK, so plate P1 and MAK 7 give
-                                    // P1_7_01res.jpg and P1_7_02res.jpg. A missing file is
+                                    // No camera is used for HES 0 or 9 (update). The processed
+                                    // files are looked up by plate and MAK, so plate P1 and MAK 7
+                                    // give P1_7_01res.jpg and P1_7_02res.jpg. A missing file is
                                     // replaced by the resimyok.jpg placeholder under
                                     // directoryPath, so such a row always has both photo paths.
-                                    if (m.hes == 0) // daha önce elle gönderilmiş ise dosyalar var
+                                    if (m.hes == 0 || m.hes == 9) // daha önce elle gönderilmiş ise dosyalar var
                                     {
                                         pmResim.resim2 = System.IO.Path.Combine(txtkantar.dba_resim_konum, m.plk + "_" + m.mak + "_01res.jpg");
                                         pmResim.resim4 = System.IO.Path.Combine(txtkantar.dba_resim_konum, m.plk + "_" + m.mak + "_02res.jpg");
@@ -675,9 +675,9 @@ namespace KantarWinService
 
                                         }
                                         Application.DoEvents();
-                                        // Nothing in this branch writes HES back. A row with HES 9
-                                        // is therefore submitted again on every run until its TAR2
-                                        // falls outside the four-day window of the selection.
+                                        // A successful update writes HES 1 back; a failed one
+                                        // keeps HES 9 and is submitted again on the next run while
+                                        // its TAR2 is inside the four-day window of the selection.
                                         if (m.hes == 9)
                                         {
                                             try
@@ -719,7 +719,8 @@ namespace KantarWinService
                                                 UdhbDbaService.dbaOlcumBilgileriSonuc dbaOlcumBilgileriSonuc = client.dbaGuncelle(user, dbaOlcumBilgileriGuncellemeInput,m.fIsref); // guncelleme
                                                 if (dbaOlcumBilgileriSonuc.udhbOlcumSonucId > 0)
                                                 {
-                                                    
+                                                    m.hes = 1;
+                                                    conn.Update<KNT_CIKIS>(m);
                                                     MemoYaz("Line:2620. HES=9 > PLAKA NO :" + m.plk + "  UDHB_ID:" + dbaOlcumBilgileriSonuc.udhbOlcumSonucId.ToString() + " FILE=" + fileNameOn + " Tart1=[" + (slKtrTart - restKasa).ToString() + "]  guncellendi..", "", true, false, conn, 0, 0);
                                                     try
                                                     {

@@ -275,7 +275,7 @@ namespace KantarWinService
                     using (SqlConnection conn = new SqlConnection(Baglan.connectionString()))
                     {
                         // Each returned order is written through helper.CreateDelivery on the
-                        // shared connection. An exception on one row is dropped so the rest still
+                        // shared connection. An exception on one row is logged and the rest still
                         // get written.
                         foreach (ZkantarSGetOrders row in result.EtOut)
                         {
@@ -283,9 +283,9 @@ namespace KantarWinService
                             {
                                 int vv = new KantarWinService.Tools.helper().CreateDelivery(row, conn);
                             }
-                            catch
+                            catch (Exception ex)
                             {
-
+                                MemoYaz("FetchGetOrders Ordernumber:[" + row.Ordernumber + "] catch:" + ex.Message, "", true);
                             }
 
                         }
@@ -382,9 +382,12 @@ namespace KantarWinService
                             }
                             else
                             {
+                                // The configured binding needs https; plain http sends Basic
+                                // credentials without transport security.
                                 BasicHttpBinding basicHttpBinding = new BasicHttpBinding();
-                                basicHttpBinding.Security.Mode = BasicHttpSecurityMode.Transport;
+                                basicHttpBinding.Security.Mode = BasicHttpSecurityMode.TransportCredentialOnly;
                                 basicHttpBinding.Security.Transport.ClientCredentialType = HttpClientCredentialType.Basic;
+                                client = new ZKANTAR_WS_MAINClient(basicHttpBinding, endpointAddress);
                             }
 
 
@@ -508,6 +511,7 @@ namespace KantarWinService
                                 }
                                 Application.DoEvents();
                             }
+                            try { client.Close(); } catch { client.Abort(); }
 
 
                         }
@@ -563,8 +567,9 @@ namespace KantarWinService
                 }
                 else
                 {
+                    // Plain http sends Basic credentials without transport security.
                     BasicHttpBinding basicHttpBinding = new BasicHttpBinding();
-                    basicHttpBinding.Security.Mode = BasicHttpSecurityMode.Transport;
+                    basicHttpBinding.Security.Mode = BasicHttpSecurityMode.TransportCredentialOnly;
                     basicHttpBinding.Security.Transport.ClientCredentialType = HttpClientCredentialType.Basic;
 
                     System.ServiceModel.EndpointAddress endpointAddress = new System.ServiceModel.EndpointAddress(Turl);
@@ -614,9 +619,9 @@ namespace KantarWinService
                             {
                                 int vv = new KantarWinService.Tools.helper().CreateDelivery(row, conn);
                             }
-                            catch
+                            catch (Exception ex)
                             {
-
+                                MemoYaz("MoniSapGetOrders Ordernumber:[" + row.Ordernumber + "] catch:" + ex.Message, "", true);
                             }
 
                         }
@@ -631,9 +636,11 @@ namespace KantarWinService
 
                     }
                 }
+                try { client.Close(); } catch { client.Abort(); }
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                MemoYaz("MoniSapGetOrders catch:" + ex.Message, "", true);
             }
 
         }
@@ -651,8 +658,11 @@ namespace KantarWinService
 
             DateTime timeMor1 = DateTime.Now;
 
-            if (timeMor1 > dateCreateDelivery)
+            // dateCreateDelivery is the earliest start of the next pass; a gated call clears the
+            // busy flag so that a later tick can pass.
+            if (timeMor1 < dateCreateDelivery)
             {
+                CreateDeliveryRun = false;
                 MemoYaz("MoniSapCreateDelivery çalışıyor..returned");
                 Application.DoEvents();
                 return;

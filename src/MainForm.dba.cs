@@ -425,14 +425,14 @@ namespace KantarWinService
                                     // earlier runs are included even if this run did not return
                                     // them.
                                     con.Execute(" DELETE FROM KNT_KOD WHERE GRUP = 10 ");
-                                    // Errors in these three statements are caught with no log
-                                    // entry.
+                                    // Errors in these three statements are logged.
                                     con.Execute(" INSERT INTO KNT_KOD(KODU, GRUP, ACK, OZELKOD1, OZELKOD2) " +
                                                                             @"SELECT LIMAN_ID KODU, 10 AS GRUP, ACK, LIMAN_ID, VERGI_NO
                                   FROM dbo.KNT_UDHB_LIMANSORGU ORDER BY ACK");
                                 }
-                                catch
+                                catch (Exception ex)
                                 {
+                                    MemoYaz("limanListesi catch 2:" + ex.Message, "", true, true, con);
                                 }
                                 #endregion
                             }
@@ -505,7 +505,7 @@ namespace KantarWinService
                                 {
                                     // Reached when snc or its tahakkukSorgu is null. Each month
                                     // logs on its own.
-                                    MemoYaz("tahakkukSorgula   Hata:[" + snc.sonucKodu + "] Acik:[" + snc.sonucMesaji + "] ", "", true, true, con);
+                                    MemoYaz("tahakkukSorgula   Hata:[" + snc?.sonucKodu + "] Acik:[" + snc?.sonucMesaji + "] ", "", true, true, con);
                                 }
                             }
                         }
@@ -540,13 +540,13 @@ namespace KantarWinService
                                             if (xxx.kantarNo == null) { xxx.kantarNo = ""; }
                                             if (xxx.operatorNo == null) { xxx.operatorNo = ""; }
 
-                                            // Both @TARTIM_TARIH and @TARIH get today's date. The
-                                            // queried date d2 is not stored.
+                                            // @TARTIM_TARIH is the queried date d2 and @TARIH
+                                            // today's date.
                                             ektarih = "EXEC dbo.UDHB_BildirimOzetKaydet   @GECERLI_DBA_SAYI= " + xxx.gecerliDbaSayi.ToString() +
                                                             " ,@IPTAL_DBA_SAYI = " + xxx.iptalDbaSayi.ToString() +
                                                             " ,@KANTAR_NO =@KANTAR_NO " +
                                                             " ,@OPERATOR_NO=@OPERATOR_NO " +
-                                                            " ,@TARTIM_TARIH ='" + tarih + "' " +
+                                                            " ,@TARTIM_TARIH ='" + d2.ToString("yyyy-MM-dd") + "' " +
                                                             " ,@DURUM=" + durum + "  , @TARIH='" + tarih + "' ";
                                             // kantarNo and operatorNo are trimmed but not
                                             // length-cut.
@@ -568,7 +568,7 @@ namespace KantarWinService
                                 }
                                 else
                                 {
-                                    MemoYaz("bildirimOzeti   Hata:[" + sncp.sonucKodu + "] Acik:[" + sncp.sonucMesaji + "] ", "", true, true, con);
+                                    MemoYaz("bildirimOzeti   Hata:[" + sncp?.sonucKodu + "] Acik:[" + sncp?.sonucMesaji + "] ", "", true, true, con);
                                 }
                                 #endregion
                             }
@@ -592,7 +592,7 @@ namespace KantarWinService
                             // without a list leaves the previously stored rows in place.
                             if (snc.servisYetkiList != null)
                             {
-                                con.Query<int>("delete from dbo.KNT_PARAMS WHERE grup='dba_servisYetkiList' and serial_id=''");
+                                con.Query<int>("delete from dbo.KNT_PARAMS WHERE grup='dba_servisYetkiList' and serial_id=@serial_id", new { serial_id = txtkantar.diskvolumeinteger });
                                 foreach (dbaServisYetkiByFirmaId item in snc.servisYetkiList)
                                 {
                                     knt_params prm = new knt_params();

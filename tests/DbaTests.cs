@@ -117,6 +117,7 @@ namespace KantarWinService.Tests
                 var b = Tartim(c, 0, a.plk, "10:25:00");
                 Job("dbDBARun");
                 Assert.Contains("Brut Agirlik: 21200", File.ReadAllText(PdfFile(a)));
+                Assert.Equal(1, (int)Row(c, a.anah).hes);
                 Assert.Equal(1, c.ExecuteScalar<int>("SELECT COUNT(*) FROM KNT_DBA_PDF WHERE ANAH=@anah", new { a.anah }));
                 var r = Row(c, b.anah);
                 Assert.Equal((1, 0, "11", belgeA, belgeA), ((int)r.hes, r.fIsref, r.onayack, r.ack9, r.ack19));
@@ -126,7 +127,7 @@ namespace KantarWinService.Tests
         }
 
         [Fact]
-        public void CameraPhotosAreSentAndCancelClosesRow()
+        public void CameraPassSendsPhotosUpdatesAndCancels()
         {
             using (var c = Db())
             {
@@ -136,6 +137,12 @@ namespace KantarWinService.Tests
                 string foto(string k) => Path.Combine(Resim, $"{t.plk}_{t.mak}_{k}.jpg");
                 Assert.All(new[] { "01orj", "02orj" }, k => Assert.True(File.Exists(foto(k)), k));
                 Assert.Contains($"Fotograf: {new FileInfo(foto("01res")).Length + new FileInfo(foto("02res")).Length} bayt", File.ReadAllText(PdfFile(r)));
+
+                // An update takes the photos of the first send and closes the row.
+                c.Execute("UPDATE KNT_CIKIS SET HES=9, NET=19000 WHERE ANAH=@anah", new { t.anah });
+                Job("dbDBARun", "1");
+                Assert.Equal(1, (int)Row(c, t.anah).hes);
+                Assert.Contains("Brut Agirlik: 21200", File.ReadAllText(PdfFile(r)));
 
                 c.Execute("UPDATE KNT_CIKIS SET HES=200 WHERE ANAH=@anah", new { t.anah });
                 Job("dbDBARun", "1");
@@ -156,6 +163,8 @@ namespace KantarWinService.Tests
             {
                 foreach (var t in "YONTEM_TUR_KOD KANTAR_LISTESI YETKILISTESI LIMANSORGU TAHAKKUK BILDIRIM_OZET".Split(' ')) c.Execute("DELETE FROM KNT_UDHB_" + t);
                 c.Execute("DELETE FROM KNT_KOD WHERE GRUP=10; DELETE FROM KNT_PARAMS WHERE grup='dba_servisYetkiList'");
+                // A right the service no longer lists goes.
+                c.Execute("INSERT INTO KNT_PARAMS (grup, ack1, serial_id) VALUES ('dba_servisYetkiList', '6999', 'DBA-SERIAL')");
                 c.Execute("INSERT INTO KNT_KOD (KODU, GRUP, ACK) VALUES ('999', 10, 'ESKI LIMAN')");
                 Job("GetInfo");
                 string list(string sql) => string.Join(",", c.Query<string>(sql));
@@ -169,6 +178,7 @@ namespace KantarWinService.Tests
                 var th = c.QuerySingle("SELECT BELGE_ADETI, TOPLAM_TUTAR, ODEME_NO FROM KNT_UDHB_TAHAKKUK WHERE DONEM=@d", new { d = LastMonth.Year * 100 + LastMonth.Month });
                 Assert.Equal((1, 42.5m, $"100245{LastMonth:yyyyMM}"), (Convert.ToInt32(th.BELGE_ADETI), Convert.ToDecimal(th.TOPLAM_TUTAR), (string)th.ODEME_NO));
                 Assert.Equal("3401:YB3401:1:1", list("SELECT KANTAR_NO + ':' + OPERATOR_NO + ':' + CAST(GECERLI_DBA_SAYI AS varchar(9)) + ':' + CAST(IPTAL_DBA_SAYI AS varchar(9)) FROM KNT_UDHB_BILDIRIM_OZET"));
+                Assert.Equal(LastMonth, c.ExecuteScalar<DateTime>("SELECT TARTIM_TARIH FROM KNT_UDHB_BILDIRIM_OZET"));
                 Assert.Equal("7001:s3401||U-3401:DBA-SERIAL,7002:s3402||U-3402:DBA-SERIAL", list("SELECT ack1 + ':' + ack5 + ':' + serial_id FROM KNT_PARAMS WHERE grup='dba_servisYetkiList' ORDER BY ack1"));
             }
         }

@@ -12,22 +12,27 @@ namespace KantarWinService.Tests
     /// <summary>SAP deliveries and the order pull (run code monisap_gratis) against the SAP stand-in.</summary>
     public class SapTests
     {
-        private static readonly int Port = TestEnv.PortBase + 43;
-        private static bool sapUp;
+        private static readonly int Port = TestEnv.PortBase + 43, HttpPort = TestEnv.PortBase + 44;
+        private static bool sapUp, httpUp;
         private const string Order1 = "6f1c2a40-1b7e-4c33-9d2a-0a1e5c7b9001", Order2 = "6f1c2a40-1b7e-4c33-9d2a-0a1e5c7b9002";
 
-        private static object Settings()
+        private static object Settings(bool http = false)
         {
+            string dir = Path.Combine(TestEnv.Root, "stubs", "SapService");
             if (!sapUp)
             {
-                string dir = Path.Combine(TestEnv.Root, "stubs", "SapService");
                 TestEnv.StartStub("SapService", "SapService", Port, $"{Port} sapuser sappass \"{Path.Combine(dir, "bin", "sap.pfx")}\" \"{Path.Combine(dir, "orders.json")}\"");
                 sapUp = true;
             }
+            if (http && !httpUp)
+            {
+                TestEnv.StartStub("SapService", "SapService", HttpPort, $"{HttpPort} sapuser sappass - \"{Path.Combine(dir, "orders.json")}\"");
+                httpUp = true;
+            }
             return new
             {
-                runfirmaKodu1 = "monisap_gratis", diskvolumeinteger = "SAP-TEST",
-                clientsurl = $"https://127.0.0.1:{Port}/sap/bc/srt/rfc/sap/zkantar_ws_main", clientsusername = "sapuser", clientspassword = "sappass"
+                runfirmaKodu1 = "monisap_gratis", diskvolumeinteger = "SAP-TEST", clientsusername = "sapuser", clientspassword = "sappass",
+                clientsurl = http ? $"http://127.0.0.1:{HttpPort}/sap/bc/srt/rfc/sap/zkantar_ws_main" : $"https://127.0.0.1:{Port}/sap/bc/srt/rfc/sap/zkantar_ws_main"
             };
         }
 
@@ -81,6 +86,26 @@ namespace KantarWinService.Tests
                 Run(f, "MoniSapCreateDelivery");
                 Assert.Contains("returned", f.Log);
                 Assert.DoesNotContain("başladı", f.Log);
+            }
+        }
+
+        [Fact]
+        public void PlainHttpUrlSendsDeliveryAndPullsOrders()
+        {
+            string mak = "H" + Guid.NewGuid().ToString("N").Substring(0, 8);
+            using (var conn = TestEnv.Kantar())
+            using (var f = new FormDriver(Settings(true)))
+            {
+                conn.Execute("DELETE FROM KNT_CIKIS; DELETE FROM QUABEREN_SozlesmeHareket");
+                conn.Execute("INSERT INTO QUABEREN_SozlesmeHareket (sozno, guid) VALUES ('S2024-001', @o)", new { o = Order1 });
+                conn.Execute("INSERT INTO KNT_CIKIS (MAK, PLK, SAAT2, CINS, MUS, KODU1, KODU2, ACK, TART1, TART2, NET, GUID, HES) " +
+                    "VALUES (@mak, '01ABC123', '08:30:00', 'KARPUZ', 'ADA TARIM LTD', 'K002', '1000123', 'S2024-001', 10000, 34000, 24000, @mak, 0)", new { mak });
+                f.Form.Show();
+                f.Get<System.Windows.Forms.Timer>("timerPrint").Stop();
+                f.Set("dateCreateDelivery", DateTime.Now.AddSeconds(-1));
+                Run(f, "MoniSapCreateDelivery");
+                Assert.Equal(1, conn.ExecuteScalar<int>("SELECT HES FROM KNT_CIKIS WHERE GUID=@mak", new { mak }));
+                Assert.Equal(4, conn.ExecuteScalar<int>("SELECT COUNT(*) FROM QUABEREN_SozlesmeHareket"));
             }
         }
 

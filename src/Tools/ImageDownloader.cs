@@ -16,8 +16,8 @@ namespace KantarWinService.Tools
     public class ImageDownloader
     {
         /// <summary>
-        /// Download failures are swallowed, and the PlakaModel returned is always a new, unfilled
-        /// instance, so callers cannot tell success from failure here.
+        /// A successful download fills resim1 with the saved file; a failure returns the
+        /// PlakaModel unfilled, as ResimDownload does.
         /// </summary>
         public async Task<PlakaModel> DownloadUrlPictureMain(string imageUrl, string pictureFolder)
         {
@@ -25,6 +25,7 @@ namespace KantarWinService.Tools
             try
             {
                 await DownloadFileUsingHttpWebRequestAsync(imageUrl, pictureFolder);
+                plakaModel.resim1 = pictureFolder;
             }
             catch (Exception ex)
             {
@@ -41,7 +42,10 @@ namespace KantarWinService.Tools
             HttpWebRequest request = (HttpWebRequest)WebRequest.Create(url);
             request.Timeout = 300000; // 300 saniye
 
-            using (HttpWebResponse response = (HttpWebResponse)await request.GetResponseAsync())
+            // Timeout does not apply to async requests, so the request is aborted when it runs out.
+            Task<WebResponse> cevap = request.GetResponseAsync();
+            if (await Task.WhenAny(cevap, Task.Delay(request.Timeout)) != cevap) request.Abort();
+            using (HttpWebResponse response = (HttpWebResponse)await cevap)
             using (Stream responseStream = response.GetResponseStream())
             using (FileStream fileStream = new FileStream(filePath, FileMode.Create, FileAccess.Write))
             {

@@ -1,6 +1,6 @@
 // Stand-in for the SAP web service ZKANTAR_WS_MAIN (run code monisap_gratis): SOAP 1.1 over HTTPS
 // with Basic authentication, operations ZkantarFmCreateDelivery and ZkantarFmGetOrders.
-// Usage: dotnet run -- <port> <user> <password> <pfx> <orders.json>
+// Usage: dotnet run -- <port> <user> <password> <pfx> <orders.json>   (pfx "-": plain HTTP)
 using System.Globalization;
 using System.Net;
 using System.Security.Cryptography.X509Certificates;
@@ -10,7 +10,7 @@ using System.Xml.Linq;
 
 int port = int.Parse(args[0]);
 string auth = "Basic " + Convert.ToBase64String(Encoding.UTF8.GetBytes(args[1] + ":" + args[2]));
-var cert = X509CertificateLoader.LoadPkcs12FromFile(args[3], null);
+var cert = args[3] == "-" ? null : X509CertificateLoader.LoadPkcs12FromFile(args[3], null);
 string orderFile = args[4];
 
 XNamespace soap = "http://schemas.xmlsoap.org/soap/envelope/", rfc = "urn:sap-com:document:sap:rfc:functions";
@@ -69,7 +69,7 @@ XElement GetOrders(XElement req)
 
 var builder = WebApplication.CreateSlimBuilder();
 builder.Logging.SetMinimumLevel(LogLevel.Warning);
-builder.WebHost.ConfigureKestrel(k => k.Listen(IPAddress.Loopback, port, l => l.UseHttps(cert)));
+builder.WebHost.ConfigureKestrel(k => k.Listen(IPAddress.Loopback, port, l => { if (cert != null) l.UseHttps(cert); }));
 var app = builder.Build();
 app.MapPost("/{**path}", async (HttpContext c) =>
 {

@@ -2,7 +2,7 @@ using Dapper.Contrib.Extensions;
 
 namespace KantarWinService.models.kantar
 {
-    [Table("KNT_CIKIS")]
+    [Table("KNT_KOD")]
     public class KNT_KOD
     {
         /// <summary>
