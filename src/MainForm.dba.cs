@@ -36,8 +36,8 @@ namespace KantarWinService
                 // The user name always comes from the _prod setting. Only the password and the URL
                 // switch on dbasystem: exactly "test" picks the test values, and any other value,
                 // including empty, picks prod.
-                string password = (txtkantar.dbasystem == "test") ? txtkantar.dbaclientspassword_test : txtkantar.dbaclientspassword_prod; ;
-                string dbnURL = (txtkantar.dbasystem == "test") ? txtkantar.dbaclientsurl_test : txtkantar.dbaclientsurl_prod;
+                string password = (txtkantar.dbasystem == "test") ? txtkantar.dbaclientspassword_test : txtkantar.dbaclientspassword_prod;
+                string dbaURL = (txtkantar.dbasystem == "test") ? txtkantar.dbaclientsurl_test : txtkantar.dbaclientsurl_prod;
                 int adet = 0;
                 int hata = 0;
                 // Pooled connections are discarded before this run opens its own.
@@ -52,9 +52,9 @@ namespace KantarWinService
                         string durum = "0";
                         string tarih = DateTime.Today.ToString("yyyy-MM-dd");
                         // A blank URL keeps the endpoint address from the client configuration.
-                        if (dbnURL.Trim() != "")
+                        if (dbaURL.Trim() != "")
                         {
-                            ws.Endpoint.Address = new EndpointAddress(dbnURL.Trim());
+                            ws.Endpoint.Address = new EndpointAddress(dbaURL.Trim());
                         }
                         // The same credentials are set on the WCF client and again in wsUser,
                         // which is passed as an argument to every service call.
@@ -68,10 +68,10 @@ namespace KantarWinService
                         Application.DoEvents();
 
 
-                        // ektarih holds the SQL text of the current statement. It is declared at
+                        // komut holds the SQL text of the current statement. It is declared at
                         // this level so the port section's catch can log the statement that
                         // failed.
-                        string ektarih = "";
+                        string komut = "";
 
                         #region yontemTurKoduGetir
                         try
@@ -85,33 +85,33 @@ namespace KantarWinService
                                 // of each one, so every summary line counts only its own section.
                                 adet = 0;
                                 hata = 0;
-                                foreach (dbaParam xxx in snc.dbaParam)
+                                foreach (dbaParam item in snc.dbaParam)
                                 {
                                     try
                                     {
                                         // Nulls become empty strings before the length cut, so the
                                         // procedure receives "" rather than NULL.
-                                        if (xxx.kod == null)
+                                        if (item.kod == null)
                                         {
-                                            xxx.kod = "";
+                                            item.kod = "";
                                         }
-                                        if (xxx.aciklama == null)
+                                        if (item.aciklama == null)
                                         {
-                                            xxx.aciklama = "";
+                                            item.aciklama = "";
                                         }
 
-                                        ektarih = "EXEC dbo.UDHB_YontemTurKaydet  " +
+                                        komut = "EXEC dbo.UDHB_YontemTurKaydet  " +
                                                     " @KODU=@KODU " +
                                                     " , @ACIKLAMA=@ACIKLAMA " +
                                                     " , @DURUM=" + durum + "  " +
                                                     " , @TARIH='" + tarih + "' ";
-                                        int xx = con.Query<int>(ektarih, new
+                                        con.Query<int>(komut, new
                                         {
-                                            KODU = StringMaxCut(xxx.kod, 50),
-                                            ACIKLAMA = StringMaxCut(xxx.aciklama, 100)
+                                            KODU = StringMaxCut(item.kod, 50),
+                                            ACIKLAMA = StringMaxCut(item.aciklama, 100)
                                         }).FirstOrDefault();
                                         // adet counts rows whose statement did not throw. The
-                                        // value the procedure returns (xx) is not checked.
+                                        // value the procedure returns is not checked.
                                         adet++;
                                         Application.DoEvents();
                                     }
@@ -148,63 +148,63 @@ namespace KantarWinService
                             {
                                 adet = 0;
                                 hata = 0;
-                                foreach (dbaFirmaKantarListesi xxx in sncs.kantarListesi)
+                                foreach (dbaFirmaKantarListesi item in sncs.kantarListesi)
                                 {
                                     try
                                     {
                                         // Every field below is defaulted to "" so the ToString and
                                         // length-cut calls in the parameter object get a non-null
                                         // string.
-                                        if (xxx.adres == null)
+                                        if (item.adres == null)
                                         {
-                                            xxx.adres = "";
+                                            item.adres = "";
                                         }
-                                        if (xxx.adresIlce == null)
+                                        if (item.adresIlce == null)
                                         {
-                                            xxx.adresIlce = "";
+                                            item.adresIlce = "";
                                         }
-                                        if (xxx.adresIlli == null)
+                                        if (item.adresIlli == null)
                                         {
-                                            xxx.adresIlli = "";
+                                            item.adresIlli = "";
                                         }
-                                        if (xxx.firmaTuru == null)
+                                        if (item.firmaTuru == null)
                                         {
-                                            xxx.firmaTuru = "";
+                                            item.firmaTuru = "";
                                         }
-                                        if (xxx.firmaUnvan == null)
+                                        if (item.firmaUnvan == null)
                                         {
-                                            xxx.firmaUnvan = "";
+                                            item.firmaUnvan = "";
                                         }
-                                        if (xxx.kantarDurum == null)
+                                        if (item.kantarDurum == null)
                                         {
-                                            xxx.kantarDurum = "";
+                                            item.kantarDurum = "";
                                         }
-                                        if (xxx.kantarNo == null)
+                                        if (item.kantarNo == null)
                                         {
-                                            xxx.kantarNo = "";
+                                            item.kantarNo = "";
                                         }
-                                        if (xxx.kantarSeriNo == null)
+                                        if (item.kantarSeriNo == null)
                                         {
-                                            xxx.kantarSeriNo = "";
+                                            item.kantarSeriNo = "";
                                         }
-                                        if (xxx.kapasite == null)
+                                        if (item.kapasite == null)
                                         {
-                                            xxx.kapasite = "";
+                                            item.kapasite = "";
                                         }
-                                        if (xxx.yetkiBelgeNo == null)
+                                        if (item.yetkiBelgeNo == null)
                                         {
-                                            xxx.yetkiBelgeNo = "";
+                                            item.yetkiBelgeNo = "";
                                         }
-                                        if (xxx.yetkiBelgeTuru == null)
+                                        if (item.yetkiBelgeTuru == null)
                                         {
-                                            xxx.yetkiBelgeTuru = "";
+                                            item.yetkiBelgeTuru = "";
                                         }
-                                        if (xxx.firmaVergiNo == null)
+                                        if (item.firmaVergiNo == null)
                                         {
-                                            xxx.firmaVergiNo = "";
+                                            item.firmaVergiNo = "";
                                         }
 
-                                        ektarih = "EXEC dbo.UDHB_KantarListeKaydet   " +
+                                        komut = "EXEC dbo.UDHB_KantarListeKaydet   " +
                                             "@ADRES=@ADRES " +
                                             ",@ADRES_ILCE=@ADRES_ILCE" +
                                             ",@ADRES_IL=@ADRES_IL" +
@@ -219,20 +219,20 @@ namespace KantarWinService
                                             ",@VERGI_NO=@VERGI_NO" +
                                             ",@DURUM=" + durum + "" +
                                             ",@TARIH='" + tarih + "'";
-                                        int xx = con.Query<int>(ektarih, new
+                                        con.Query<int>(komut, new
                                         {
-                                            ADRES = StringMaxCut(xxx.adres.ToString(), 250),
-                                            ADRES_ILCE = StringMaxCut(xxx.adresIlce.ToString(), 150),
-                                            ADRES_IL = StringMaxCut(xxx.adresIlli.ToString(), 150),
-                                            FIRMA_TURU = StringMaxCut(xxx.firmaTuru.ToString(), 100),
-                                            FIRMA_UNVAN = StringMaxCut(xxx.firmaUnvan.ToString(), 250),
-                                            KANTAR_DURUM = StringMaxCut(xxx.kantarDurum.ToString(), 100),
-                                            KANTAR_NO = StringMaxCut(xxx.kantarNo.ToString(), 100),
-                                            KANTAR_SERINO = StringMaxCut(xxx.kantarSeriNo.ToString(), 100),
-                                            KAPASITE = StringMaxCut(xxx.kapasite.ToString(), 50),
-                                            YETKI_BELGE_NO = StringMaxCut(xxx.yetkiBelgeNo.ToString(), 100),
-                                            YETKI_BELGE_TURU = StringMaxCut(xxx.yetkiBelgeTuru.ToString(), 50),
-                                            VERGI_NO = StringMaxCut(xxx.firmaVergiNo.ToString(), 100)
+                                            ADRES = StringMaxCut(item.adres, 250),
+                                            ADRES_ILCE = StringMaxCut(item.adresIlce, 150),
+                                            ADRES_IL = StringMaxCut(item.adresIlli, 150),
+                                            FIRMA_TURU = StringMaxCut(item.firmaTuru, 100),
+                                            FIRMA_UNVAN = StringMaxCut(item.firmaUnvan, 250),
+                                            KANTAR_DURUM = StringMaxCut(item.kantarDurum, 100),
+                                            KANTAR_NO = StringMaxCut(item.kantarNo, 100),
+                                            KANTAR_SERINO = StringMaxCut(item.kantarSeriNo, 100),
+                                            KAPASITE = StringMaxCut(item.kapasite, 50),
+                                            YETKI_BELGE_NO = StringMaxCut(item.yetkiBelgeNo, 100),
+                                            YETKI_BELGE_TURU = StringMaxCut(item.yetkiBelgeTuru, 50),
+                                            VERGI_NO = StringMaxCut(item.firmaVergiNo, 100)
                                         }).FirstOrDefault();
                                         adet++;
                                         Application.DoEvents();
@@ -257,39 +257,39 @@ namespace KantarWinService
                             {
                                 adet = 0;
                                 hata = 0;
-                                foreach (dbaFirmaYetkiBelgesiListesi xxx in sncs.yetkiBelgesiListesi)
+                                foreach (dbaFirmaYetkiBelgesiListesi item in sncs.yetkiBelgesiListesi)
                                 {
                                     try
                                     {
-                                        if (xxx.firmaId == null)
+                                        if (item.firmaId == null)
                                         {
-                                            xxx.firmaId = "";
+                                            item.firmaId = "";
                                         }
-                                        if (xxx.unvan == null)
+                                        if (item.unvan == null)
                                         {
-                                            xxx.unvan = "";
+                                            item.unvan = "";
                                         }
-                                        if (xxx.vergiNo == null)
+                                        if (item.vergiNo == null)
                                         {
-                                            xxx.vergiNo = "";
+                                            item.vergiNo = "";
                                         }
-                                        if (xxx.belgeNo == null)
+                                        if (item.belgeNo == null)
                                         {
-                                            xxx.belgeNo = "";
+                                            item.belgeNo = "";
                                         }
-                                        if (xxx.belgeDurum == null)
+                                        if (item.belgeDurum == null)
                                         {
-                                            xxx.belgeDurum = "";
+                                            item.belgeDurum = "";
                                         }
-                                        if (xxx.gecerlilikTarihi == null)
+                                        if (item.gecerlilikTarihi == null)
                                         {
-                                            xxx.gecerlilikTarihi = "";
+                                            item.gecerlilikTarihi = "";
                                         }
-                                        if (xxx.verildigiTarih == null)
+                                        if (item.verildigiTarih == null)
                                         {
-                                            xxx.verildigiTarih = "";
+                                            item.verildigiTarih = "";
                                         }
-                                        ektarih = "EXEC dbo.UDHB_YetkiListeKaydet    @UNVAN=@UNVAN" +
+                                        komut = "EXEC dbo.UDHB_YetkiListeKaydet    @UNVAN=@UNVAN" +
                                             "   ,@VERGI_NO=@VERGI_NO" +
                                             "   ,@FIRMA_ID=@FIRMA_ID" +
                                             "  ,@BELGE_NO=@BELGE_NO" +
@@ -302,16 +302,16 @@ namespace KantarWinService
                                         // Execute is used here instead of Query, so the returned
                                         // number is an affected-row count. FIRMA_ID is passed
                                         // without a length cut.
-                                        int xx = con.Execute(ektarih, new
+                                        con.Execute(komut, new
                                         {
-                                            UNVAN = StringMaxCut(xxx.unvan, 250),
-                                            VERGI_NO = StringMaxCut(xxx.vergiNo, 100),
-                                            FIRMA_ID = xxx.firmaId,
-                                            BELGE_NO = StringMaxCut(xxx.belgeNo, 150),
-                                            BELGE_DURUM = StringMaxCut(xxx.belgeDurum, 150),
-                                            BELGE_TURU = StringMaxCut(xxx.belgeTuru, 50),
-                                            GECERLILIK_TARIH = StringMaxCut(xxx.gecerlilikTarihi, 50),
-                                            VERILDIGI_TARIH = StringMaxCut(xxx.verildigiTarih, 50)
+                                            UNVAN = StringMaxCut(item.unvan, 250),
+                                            VERGI_NO = StringMaxCut(item.vergiNo, 100),
+                                            FIRMA_ID = item.firmaId,
+                                            BELGE_NO = StringMaxCut(item.belgeNo, 150),
+                                            BELGE_DURUM = StringMaxCut(item.belgeDurum, 150),
+                                            BELGE_TURU = StringMaxCut(item.belgeTuru, 50),
+                                            GECERLILIK_TARIH = StringMaxCut(item.gecerlilikTarihi, 50),
+                                            VERILDIGI_TARIH = StringMaxCut(item.verildigiTarih, 50)
                                         });
                                         adet++;
                                         Application.DoEvents();
@@ -348,39 +348,39 @@ namespace KantarWinService
                             {
                                 adet = 0;
                                 hata = 0;
-                                foreach (limanListesi xxx in snc.limanListesi)
+                                foreach (limanListesi item in snc.limanListesi)
                                 {
                                     try
                                     {
-                                        if (xxx.kisaUnvan == null)
+                                        if (item.kisaUnvan == null)
                                         {
-                                            xxx.kisaUnvan = "";
+                                            item.kisaUnvan = "";
                                         }
-                                        if (xxx.unvan == null)
+                                        if (item.unvan == null)
                                         {
-                                            xxx.unvan = "";
+                                            item.unvan = "";
                                         }
-                                        if (xxx.vergiNo == null)
+                                        if (item.vergiNo == null)
                                         {
-                                            xxx.vergiNo = "";
+                                            item.vergiNo = "";
                                         }
                                         // durumx is "1" when limanIdSpecified is true. Under
                                         // XmlSerializer, false means the element was absent from
                                         // the reply, so limanId holds its default value and the
                                         // row is stored with LIMANID_STATUS 0.
                                         string durumx = "1";
-                                        if (xxx.limanIdSpecified == false) { durumx = "0"; }
+                                        if (item.limanIdSpecified == false) { durumx = "0"; }
 
                                         // The cut values are written back onto the item, so the
                                         // stored values are the shortened ones.
-                                        xxx.unvan = StringMaxCut(xxx.unvan, 250);
-                                        xxx.kisaUnvan = StringMaxCut(xxx.kisaUnvan, 150);
-                                        xxx.vergiNo = StringMaxCut(xxx.vergiNo, 100);
+                                        item.unvan = StringMaxCut(item.unvan, 250);
+                                        item.kisaUnvan = StringMaxCut(item.kisaUnvan, 150);
+                                        item.vergiNo = StringMaxCut(item.vergiNo, 100);
                                         // This is an upsert keyed on LIMAN_ID: it updates the row
                                         // if one exists and inserts it otherwise, so a repeated
                                         // run does not add duplicates. ACK starts as KISA_UNVAN
                                         // and is rebuilt for all rows after the loop.
-                                        ektarih = " IF (SELECT Count(*) FROM KNT_UDHB_LIMANSORGU WHERE LIMAN_ID=@LIMAN_ID) > 0\r\n                                                " +
+                                        komut = " IF (SELECT Count(*) FROM KNT_UDHB_LIMANSORGU WHERE LIMAN_ID=@LIMAN_ID) > 0\r\n                                                " +
                                                 "BEGIN\r\n                                                    " +
                                                 "UPDATE KNT_UDHB_LIMANSORGU SET LIMAN_ID=@LIMAN_ID, KISA_UNVAN=@KISA_UNVAN,  LIMANID_STATUS=" + durumx + ", \r\n\t\t\t" +
                                                 "                                    UNVAN=@UNVAN, VERGI_NO=@VERGI_NO, ACK=@KISA_UNVAN, DURUM=" + durum + ", TARIH='" + tarih + "' WHERE LIMAN_ID=@LIMAN_ID;\r\n" +
@@ -390,12 +390,12 @@ namespace KantarWinService
 
 
 
-                                        int xx = con.Query<int>(ektarih, new
+                                        con.Query<int>(komut, new
                                         {
-                                            LIMAN_ID = xxx.limanId,
-                                            KISA_UNVAN = xxx.kisaUnvan,
-                                            UNVAN = xxx.unvan,
-                                            VERGI_NO = xxx.vergiNo
+                                            LIMAN_ID = item.limanId,
+                                            KISA_UNVAN = item.kisaUnvan,
+                                            UNVAN = item.unvan,
+                                            VERGI_NO = item.vergiNo
                                         }).FirstOrDefault();
                                         adet++;
                                         Application.DoEvents();
@@ -403,9 +403,9 @@ namespace KantarWinService
                                     catch (Exception ex)
                                     {
                                         hata++;
-                                        // ektarih is logged too, so the exact statement that
+                                        // komut is logged too, so the exact statement that
                                         // failed appears in the log.
-                                        MemoYaz("limanListesi catch 1:" + ex.Message, ektarih, true, true, con);
+                                        MemoYaz("limanListesi catch 1:" + ex.Message, komut, true, true, con);
                                     }
                                 }
                                 MemoYaz("limanListesi Basarili:[" + adet + "]  Hata:[" + hata + "] ", "", true, false, con);
@@ -475,7 +475,7 @@ namespace KantarWinService
                                         // example "1234,5" becomes 1234.5. @DONEM is the year
                                         // padded to 4 digits followed by the month padded to 2, so
                                         // month 7 gives ...07.
-                                        ektarih = "EXEC dbo.UDHB_TahakkukKaydet   @YIL= " + snc.tahakkukSorgu.yil.ToString() + "" +
+                                        komut = "EXEC dbo.UDHB_TahakkukKaydet   @YIL= " + snc.tahakkukSorgu.yil.ToString() + "" +
                                             "  ,@AY = " + snc.tahakkukSorgu.ay.ToString() + "" +
                                             "  ,@BELGE_ADETI=" + snc.tahakkukSorgu.dbaBelgeAdedi.ToString() + "" +
                                             "  ,@FIRMA_ID = @FIRMA_ID" +
@@ -488,7 +488,7 @@ namespace KantarWinService
                                             "  ,@DURUM = " + durum + "" +
                                             "  , @TARIH='" + tarih + "' ";
 
-                                        int xx = con.Query<int>(ektarih, new
+                                        con.Query<int>(komut, new
                                         {
                                             FIRMA_ID = snc.tahakkukSorgu.firmaId,
                                             ODEME_DURUM = StringMaxCut(snc.tahakkukSorgu.odemeDurumu, 150),
@@ -498,7 +498,7 @@ namespace KantarWinService
                                     }
                                     catch (Exception ex)
                                     {
-                                        MemoYaz("tahakkukSorgula catch1:" + ex.Message, ektarih, true, true, con);
+                                        MemoYaz("tahakkukSorgula catch1:" + ex.Message, komut, true, true, con);
                                     }
                                 }
                                 else
@@ -533,27 +533,27 @@ namespace KantarWinService
                                 {
                                     adet = 0;
                                     hata = 0;
-                                    foreach (dbaYbKantarBildirimOzeti xxx in sncp.bildirimOzeti)
+                                    foreach (dbaYbKantarBildirimOzeti item in sncp.bildirimOzeti)
                                     {
                                         try
                                         {
-                                            if (xxx.kantarNo == null) { xxx.kantarNo = ""; }
-                                            if (xxx.operatorNo == null) { xxx.operatorNo = ""; }
+                                            if (item.kantarNo == null) { item.kantarNo = ""; }
+                                            if (item.operatorNo == null) { item.operatorNo = ""; }
 
                                             // @TARTIM_TARIH is the queried date d2 and @TARIH
                                             // today's date.
-                                            ektarih = "EXEC dbo.UDHB_BildirimOzetKaydet   @GECERLI_DBA_SAYI= " + xxx.gecerliDbaSayi.ToString() +
-                                                            " ,@IPTAL_DBA_SAYI = " + xxx.iptalDbaSayi.ToString() +
+                                            komut = "EXEC dbo.UDHB_BildirimOzetKaydet   @GECERLI_DBA_SAYI= " + item.gecerliDbaSayi.ToString() +
+                                                            " ,@IPTAL_DBA_SAYI = " + item.iptalDbaSayi.ToString() +
                                                             " ,@KANTAR_NO =@KANTAR_NO " +
                                                             " ,@OPERATOR_NO=@OPERATOR_NO " +
                                                             " ,@TARTIM_TARIH ='" + d2.ToString("yyyy-MM-dd") + "' " +
                                                             " ,@DURUM=" + durum + "  , @TARIH='" + tarih + "' ";
                                             // kantarNo and operatorNo are trimmed but not
                                             // length-cut.
-                                            int xx = con.Query<int>(ektarih, new
+                                            con.Query<int>(komut, new
                                             {
-                                                KANTAR_NO = xxx.kantarNo.Trim(),
-                                                OPERATOR_NO = xxx.operatorNo.Trim()
+                                                KANTAR_NO = item.kantarNo.Trim(),
+                                                OPERATOR_NO = item.operatorNo.Trim()
                                             }).FirstOrDefault();
                                             adet++;
                                             Application.DoEvents();
@@ -649,29 +649,29 @@ namespace KantarWinService
             try
             {
                 #region password
-                string Username = "";
-                string password = "";
+                string ip = "";
+                string dialogYetkiId = "";
 
-                // After the dialog closes, xxIP goes into Username and xxyetkiID into password.
+                // After the dialog closes, xxIP goes into ip and xxyetkiID into dialogYetkiId.
                 // They are read whatever the dialog result was.
                 KantarWinService.view.dba.FormipTanimlama dialogForm = new KantarWinService.view.dba.FormipTanimlama();
-                dialogForm.xxIP = Username;
+                dialogForm.xxIP = ip;
                 dialogForm.xxyetkiID = "";
                 dialogForm.ShowDialog();
-                Username = dialogForm.xxIP.Trim();
-                password = dialogForm.xxyetkiID.Trim();
+                ip = dialogForm.xxIP.Trim();
+                dialogYetkiId = dialogForm.xxyetkiID.Trim();
                 dialogForm.Dispose();
                 #endregion
 
                 // An empty xxIP ends the method without calling the service.
-                if (Username != "")
+                if (ip != "")
                 {
                     #region service
                     // The service credentials come from settings, chosen the same way as in
                     // dbaGetInfo. The dialog values are not used as credentials.
                     string username = txtkantar.dbaclientsusername_prod;
-                    string passwordtmp = (txtkantar.dbasystem == "test") ? txtkantar.dbaclientspassword_test : txtkantar.dbaclientspassword_prod;
-                    string dbnURL = (txtkantar.dbasystem == "test") ? txtkantar.dbaclientsurl_test : txtkantar.dbaclientsurl_prod;
+                    string password = (txtkantar.dbasystem == "test") ? txtkantar.dbaclientspassword_test : txtkantar.dbaclientspassword_prod;
+                    string dbaURL = (txtkantar.dbasystem == "test") ? txtkantar.dbaclientsurl_test : txtkantar.dbaclientsurl_prod;
                     int adet = 0;
                     int hata = 0;
                     SqlConnection.ClearAllPools();
@@ -681,43 +681,43 @@ namespace KantarWinService
                         {
                             string durum = "0";
                             string tarih = DateTime.Today.ToString("yyyy-MM-dd");
-                            if (dbnURL.Trim() != "")
+                            if (dbaURL.Trim() != "")
                             {
-                                ws.Endpoint.Address = new EndpointAddress(dbnURL.Trim());
+                                ws.Endpoint.Address = new EndpointAddress(dbaURL.Trim());
                             }
                             ws.ClientCredentials.UserName.UserName = username;
-                            ws.ClientCredentials.UserName.Password = passwordtmp;
+                            ws.ClientCredentials.UserName.Password = password;
                             wsDbaUser wsUser = new wsDbaUser();
                             wsUser.kullaniciAdi = username;
-                            wsUser.sifre = passwordtmp;
+                            wsUser.sifre = password;
 
 
                             // GetAll reads every knt_params row and then filters in memory. The
                             // first row of group dba_servisYetkiList in returned order is used,
                             // and no such row means nothing is sent.
-                            knt_params knt_paramsList = con.GetAll<knt_params>().Where(x => x.grup == "dba_servisYetkiList").FirstOrDefault();
+                            knt_params yetkiParam = con.GetAll<knt_params>().Where(x => x.grup == "dba_servisYetkiList").FirstOrDefault();
 
 
 
 
-                            if (knt_paramsList != null)
+                            if (yetkiParam != null)
                             {
                                 // A null ack1 throws here and ends up in the outer catch.
-                                string yetkiId = knt_paramsList.ack1.Trim();
+                                string yetkiId = yetkiParam.ack1.Trim();
                                 // The stored ack1 takes precedence. The dialog's xxyetkiID is used
                                 // only when ack1 is blank.
-                                if (string.IsNullOrEmpty(yetkiId)) yetkiId = password;
+                                if (string.IsNullOrEmpty(yetkiId)) yetkiId = dialogYetkiId;
                                 string ipId = "";
 
                                 if (yetkiId.Trim() != "")
                                 {
                                     try
                                     {
-                                        MemoYaz("send ip  servisYetkiId:[" + yetkiId + "] prm:[" + knt_paramsList.ack1.Trim() + "]  ip:[" + Username + "] ", "", true, false, con);
-                                        // ipId is sent empty, and the dialog value Username is
+                                        MemoYaz("send ip  servisYetkiId:[" + yetkiId + "] prm:[" + yetkiParam.ack1.Trim() + "]  ip:[" + ip + "] ", "", true, false, con);
+                                        // ipId is sent empty, and the dialog value ip is
                                         // passed twice. The call goes to a pool thread: on the UI thread a WCF
                                         // call under Mono can hang until its timeout.
-                                        dbaIpTanimlamaSonuc snc = System.Threading.Tasks.Task.Run(() => ws.dbaIpTanimlama(wsUser, yetkiId, ipId, Username, Username)).GetAwaiter().GetResult();
+                                        dbaIpTanimlamaSonuc snc = System.Threading.Tasks.Task.Run(() => ws.dbaIpTanimlama(wsUser, yetkiId, ipId, ip, ip)).GetAwaiter().GetResult();
                                         MemoYaz("send sonuc :[" + snc.sonucKodu + "]", "", true, false, con);
                                         // Only sonucKodu 0 counts as success; any other code is
                                         // logged with its message.
@@ -733,7 +733,7 @@ namespace KantarWinService
                                                     knt_params prm = new knt_params();
                                                     prm.grup = "dba_servisYetkiIpList";
                                                     prm.ack1 = item.ipId;
-                                                    prm.ack2 = item.yetkiId; ;
+                                                    prm.ack2 = item.yetkiId;
                                                     prm.ack3 = item.kayitTarihi;
                                                     prm.ack4 = item.ipBaslangic;
                                                     prm.ack5 = item.ipBitis;
