@@ -70,11 +70,11 @@ namespace KantarWinService
                 using (var db = connection ?? new SqlConnection(Baglan.connectionString()))
                 {
                     var sqlParams = new DynamicParameters();
-                    string xGuidStr = "";
+                    string addedWhere = "";
                     // A given GUID limits the run to that single record.
                     if (guidstr.Trim() != "")
                     {
-                        xGuidStr += " AND (cks.GUID=@GUID)  ";
+                        addedWhere += " AND (cks.GUID=@GUID)  ";
                         sqlParams.Add("GUID", guidstr);
                         guidstr = "";
                     }
@@ -82,12 +82,12 @@ namespace KantarWinService
                     // skipped and wait until one is filled in.
                     if (this.txtkantar.dba_VergiNoGonderme.Trim() == "1")
                     {
-                        xGuidStr += "  AND (cks.ACK4<>'') ";
+                        addedWhere += "  AND (cks.ACK4<>'') ";
                     }
                     // Limits the run to rows weighed on this PC when a PC name is configured.
                     if (this.txtkantar.pcadi2.Trim() != "")
                     {
-                        xGuidStr += "  AND (PCADI2=@PCADI2) ";
+                        addedWhere += "  AND (PCADI2=@PCADI2) ";
                         sqlParams.Add("PCADI2", this.txtkantar.pcadi2.Trim());
                     }
                     // This takes rows from the last four days (GETDATE()-4 subtracts days) that
@@ -98,7 +98,7 @@ namespace KantarWinService
                                       FROM dbo.KNT_CIKIS cks 
                                         LEFT OUTER JOIN dbo.KNT_BASF basf ON basf.KODU=cks.KULLANICIREF
 	                                    LEFT OUTER JOIN KNT_UDHB_LIMANSORGU liman ON liman.ACK=cks.ACK2
-                                        WHERE (TAR2>=GETDATE()-4) and cks.HES IN (0, 9) AND LTRIM(cks.ACK)<>'' " + xGuidStr + " ORDER BY cks.ANAH ";
+                                        WHERE (TAR2>=GETDATE()-4) and cks.HES IN (0, 9) AND LTRIM(cks.ACK)<>'' " + addedWhere + " ORDER BY cks.ANAH ";
                     List<KNT_CIKIS> xlist = db.Query<KNT_CIKIS>(sql, sqlParams).ToList();
                     // With no matching rows, no service client is created and the method goes
                     // straight to its closing steps.
@@ -126,11 +126,11 @@ namespace KantarWinService
                             // first active row, then the first row of the table. When the
                             // configured number is not in the list, it is still used, but with an
                             // empty authority document number.
-                            List<KNT_UDHB_KANTAR_LISTESI> xkantarLister = db.GetAll<KNT_UDHB_KANTAR_LISTESI>().ToList();
+                            List<KNT_UDHB_KANTAR_LISTESI> kantar_list = db.GetAll<KNT_UDHB_KANTAR_LISTESI>().ToList();
                             if (this.txtkantar.dba_kantar_no.Trim() != "")
                             {
                                 kantarNo = this.txtkantar.dba_kantar_no.Trim();
-                                KNT_UDHB_KANTAR_LISTESI kantarliste = xkantarLister.Where(x => x.kantar_no == kantarNo).FirstOrDefault();
+                                KNT_UDHB_KANTAR_LISTESI kantarliste = kantar_list.Where(x => x.kantar_no == kantarNo).FirstOrDefault();
                                 if (kantarliste != null)
                                 {
                                     // The matched entry's number is written back to the setting,
@@ -145,7 +145,7 @@ namespace KantarWinService
                             }
                             else
                             {
-                                KNT_UDHB_KANTAR_LISTESI kantarliste = xkantarLister.Where(x => x.aktif == 1).FirstOrDefault();
+                                KNT_UDHB_KANTAR_LISTESI kantarliste = kantar_list.Where(x => x.aktif == 1).FirstOrDefault();
                                 if (kantarliste != null)
                                 {
                                     this.txtkantar.dba_kantar_no = kantarliste.kantar_no.Trim();
@@ -157,7 +157,7 @@ namespace KantarWinService
                             Application.DoEvents();
                             if (kantarNo.Trim() == "")
                             {
-                                KNT_UDHB_KANTAR_LISTESI kantarliste = xkantarLister.FirstOrDefault();
+                                KNT_UDHB_KANTAR_LISTESI kantarliste = kantar_list.FirstOrDefault();
                                 if (kantarliste != null)
                                 {
                                     this.txtkantar.dba_kantar_no = kantarliste.kantar_no.Trim();
@@ -219,8 +219,8 @@ namespace KantarWinService
                                 arac2BosAgirlik = c.tart2;
                                 olcumSonucu = c.net;
                                 konteynerNo = c.ack.ToUpper().Trim();
-                                konteynerDara = this.StrToDecimal(c.kasa.ToString().Trim());
-                                konteynerPayLoad = this.StrToDecimal(c.rut.ToString().Trim());
+                                konteynerDara = this.StrToDecimal(c.kasa.Trim());
+                                konteynerPayLoad = this.StrToDecimal(c.rut.Trim());
                                 yukletenUnvan = c.mus.Trim();
                                 yukletenVergiNo = c.ack4.Trim();
                                 // Orders the two weighings so tart1 holds the heavier and tart2
@@ -331,37 +331,37 @@ namespace KantarWinService
                                                     // If the report call returned null, reading its
                                                     // fields throws here. The catch below logs it and no
                                                     // PDF row is saved for this record.
-                                                    KNT_DBA_PDF MyPdf = new KNT_DBA_PDF();
-                                                    MyPdf.REF = 0;
-                                                    MyPdf.anah = this.StrToInt(c.anah.ToString());
-                                                    MyPdf.plk = c.plk;
-                                                    MyPdf.pdf = wBarkodrapor.barkodluBelge;
-                                                    MyPdf.uhdb_Id = sonucDb.udhbOlcumSonucId.ToString();
-                                                    MyPdf.hata_kod = sonucDb.sonucKodu.ToString();
-                                                    MyPdf.hata_acIklama = sonucDb.sonucMesaji.Trim();
-                                                    MyPdf.rapor_hata_kod = wBarkodrapor.sonucKodu.ToString().Trim();
-                                                    MyPdf.rapor_hata_acIklama = wBarkodrapor.sonucMesaji.Trim();
-                                                    MyPdf.belge_no = radBelgeNo.ToString();
+                                                    KNT_DBA_PDF dbaPdf = new KNT_DBA_PDF();
+                                                    dbaPdf.REF = 0;
+                                                    dbaPdf.anah = this.StrToInt(c.anah.ToString());
+                                                    dbaPdf.plk = c.plk;
+                                                    dbaPdf.pdf = wBarkodrapor.barkodluBelge;
+                                                    dbaPdf.uhdb_Id = sonucDb.udhbOlcumSonucId.ToString();
+                                                    dbaPdf.hata_kod = sonucDb.sonucKodu.ToString();
+                                                    dbaPdf.hata_acIklama = sonucDb.sonucMesaji.Trim();
+                                                    dbaPdf.rapor_hata_kod = wBarkodrapor.sonucKodu.ToString().Trim();
+                                                    dbaPdf.rapor_hata_acIklama = wBarkodrapor.sonucMesaji.Trim();
+                                                    dbaPdf.belge_no = radBelgeNo;
                                                     // This is an upsert keyed on document number,
                                                     // service id and anah. An existing row keeps its REF
                                                     // so the Dapper.Contrib Update hits it; otherwise a
                                                     // new row is inserted. The row stores both service
                                                     // results, so a report that failed to download still
                                                     // leaves a record with its error code and message.
-                                                    KNT_DBA_PDF xdbapdf = db.Query<KNT_DBA_PDF>("SELECT * FROM KNT_DBA_PDF WHERE BELGE_NO=@BELGE_NO AND UHDB_ID=@UHDB_ID AND ANAH=@ANAH", new
+                                                    KNT_DBA_PDF eskiPdf = db.Query<KNT_DBA_PDF>("SELECT * FROM KNT_DBA_PDF WHERE BELGE_NO=@BELGE_NO AND UHDB_ID=@UHDB_ID AND ANAH=@ANAH", new
                                                     {
-                                                        BELGE_NO = MyPdf.belge_no,
-                                                        UHDB_ID = MyPdf.uhdb_Id,
-                                                        ANAH = MyPdf.anah
+                                                        BELGE_NO = dbaPdf.belge_no,
+                                                        UHDB_ID = dbaPdf.uhdb_Id,
+                                                        ANAH = dbaPdf.anah
                                                     }).FirstOrDefault();
-                                                    if (xdbapdf != null)
+                                                    if (eskiPdf != null)
                                                     {
-                                                        MyPdf.REF = xdbapdf.REF;
-                                                        db.Update<KNT_DBA_PDF>(MyPdf);
+                                                        dbaPdf.REF = eskiPdf.REF;
+                                                        db.Update<KNT_DBA_PDF>(dbaPdf);
                                                     }
                                                     else
                                                     {
-                                                        db.Insert<KNT_DBA_PDF>(MyPdf);
+                                                        db.Insert<KNT_DBA_PDF>(dbaPdf);
                                                     }
                                                 }
                                                 catch (Exception e)
@@ -385,9 +385,8 @@ namespace KantarWinService
                                                         // Each saved certificate starts its own thread for
                                                         // the configured command. Nothing waits for these
                                                         // threads before moving on.
-                                                        ThreadStart tshparam = new ThreadStart(this.RunCmd);
-                                                        Thread tdbahparam = new Thread(tshparam);
-                                                        tdbahparam.Start();
+                                                        Thread pdfgonder = new Thread(this.RunCmd);
+                                                        pdfgonder.Start();
                                                     }
                                                     Application.DoEvents();
                                                 }
@@ -411,13 +410,13 @@ namespace KantarWinService
                                             // further retries.
                                             if (sonucDb.sonucKodu == 11) // 'Aynı plakanın terazi içerisinde gerçekleştirdiği ölçüme ilişkin 15 dakikadan önce başka bir ölçüm yapılamaz.   Lütfen bekleyiniz..
                                             {
-                                                long llng = GetUDHBOlcumBelgeNo(sonucMsj);
+                                                long belgeNoLong = GetUDHBOlcumBelgeNo(sonucMsj);
                                                 // If no number can be read from the message, nothing
                                                 // is logged or saved and the row stays at HES 0, so
                                                 // it is sent again on the next run.
-                                                if (llng > 0)
+                                                if (belgeNoLong > 0)
                                                 {
-                                                    radBelgeNo = llng.ToString().Trim();
+                                                    radBelgeNo = belgeNoLong.ToString().Trim();
                                                     c.onayack = sonucDb.sonucKodu.ToString();
                                                     c.fIsref = 0;
                                                     c.ack9 = radBelgeNo.Trim();
@@ -444,32 +443,32 @@ namespace KantarWinService
                                                         }
                                                         try
                                                         {
-                                                            KNT_DBA_PDF MyPdf = new KNT_DBA_PDF();
-                                                            MyPdf.REF = 0;
-                                                            MyPdf.anah = this.StrToInt(c.anah.ToString());
-                                                            MyPdf.plk = c.plk;
-                                                            MyPdf.pdf = wBarkodrapor.barkodluBelge;
-                                                            MyPdf.uhdb_Id = sonucDb.udhbOlcumSonucId.ToString();
-                                                            MyPdf.hata_kod = sonucDb.sonucKodu.ToString();
-                                                            MyPdf.hata_acIklama = sonucDb.sonucMesaji.Trim();
-                                                            MyPdf.rapor_hata_kod = wBarkodrapor.sonucKodu.ToString().Trim();
-                                                            MyPdf.rapor_hata_acIklama = wBarkodrapor.sonucMesaji.Trim();
-                                                            MyPdf.belge_no = radBelgeNo.ToString();
-                                                            KNT_DBA_PDF xdbapdf = db.Query<KNT_DBA_PDF>("SELECT * FROM KNT_DBA_PDF WHERE BELGE_NO=@BELGE_NO AND UHDB_ID=@UHDB_ID AND ANAH=@ANAH", new
+                                                            KNT_DBA_PDF dbaPdf = new KNT_DBA_PDF();
+                                                            dbaPdf.REF = 0;
+                                                            dbaPdf.anah = this.StrToInt(c.anah.ToString());
+                                                            dbaPdf.plk = c.plk;
+                                                            dbaPdf.pdf = wBarkodrapor.barkodluBelge;
+                                                            dbaPdf.uhdb_Id = sonucDb.udhbOlcumSonucId.ToString();
+                                                            dbaPdf.hata_kod = sonucDb.sonucKodu.ToString();
+                                                            dbaPdf.hata_acIklama = sonucDb.sonucMesaji.Trim();
+                                                            dbaPdf.rapor_hata_kod = wBarkodrapor.sonucKodu.ToString().Trim();
+                                                            dbaPdf.rapor_hata_acIklama = wBarkodrapor.sonucMesaji.Trim();
+                                                            dbaPdf.belge_no = radBelgeNo;
+                                                            KNT_DBA_PDF eskiPdf = db.Query<KNT_DBA_PDF>("SELECT * FROM KNT_DBA_PDF WHERE BELGE_NO=@BELGE_NO AND UHDB_ID=@UHDB_ID AND ANAH=@ANAH", new
                                                             {
-                                                                BELGE_NO = MyPdf.belge_no,
-                                                                UHDB_ID = MyPdf.uhdb_Id,
-                                                                ANAH = MyPdf.anah
+                                                                BELGE_NO = dbaPdf.belge_no,
+                                                                UHDB_ID = dbaPdf.uhdb_Id,
+                                                                ANAH = dbaPdf.anah
                                                             }).FirstOrDefault();
                                                             Application.DoEvents();
-                                                            if (xdbapdf != null)
+                                                            if (eskiPdf != null)
                                                             {
-                                                                MyPdf.REF = xdbapdf.REF;
-                                                                db.Update<KNT_DBA_PDF>(MyPdf);
+                                                                dbaPdf.REF = eskiPdf.REF;
+                                                                db.Update<KNT_DBA_PDF>(dbaPdf);
                                                             }
                                                             else
                                                             {
-                                                                db.Insert<KNT_DBA_PDF>(MyPdf);
+                                                                db.Insert<KNT_DBA_PDF>(dbaPdf);
                                                             }
                                                             Application.DoEvents();
                                                         }
@@ -555,31 +554,31 @@ namespace KantarWinService
                                                 Application.DoEvents();
                                                 try
                                                 {
-                                                    KNT_DBA_PDF MyPdf = new KNT_DBA_PDF();
-                                                    MyPdf.REF = 0;
-                                                    MyPdf.anah = this.StrToInt(c.anah.ToString());
-                                                    MyPdf.plk = c.plk;
-                                                    MyPdf.pdf = wBarkodrapor.barkodluBelge;
-                                                    MyPdf.uhdb_Id = sonucDb.udhbOlcumSonucId.ToString();
-                                                    MyPdf.hata_kod = sonucDb.sonucKodu.ToString();
-                                                    MyPdf.hata_acIklama = sonucDb.sonucMesaji.Trim();
-                                                    MyPdf.rapor_hata_kod = wBarkodrapor.sonucKodu.ToString().Trim();
-                                                    MyPdf.rapor_hata_acIklama = wBarkodrapor.sonucMesaji.Trim();
-                                                    MyPdf.belge_no = radBelgeNo.ToString();
-                                                    KNT_DBA_PDF xdbapdf = db.Query<KNT_DBA_PDF>("SELECT * FROM KNT_DBA_PDF WHERE BELGE_NO=@BELGE_NO AND UHDB_ID=@UHDB_ID AND ANAH=@ANAH", new
+                                                    KNT_DBA_PDF dbaPdf = new KNT_DBA_PDF();
+                                                    dbaPdf.REF = 0;
+                                                    dbaPdf.anah = this.StrToInt(c.anah.ToString());
+                                                    dbaPdf.plk = c.plk;
+                                                    dbaPdf.pdf = wBarkodrapor.barkodluBelge;
+                                                    dbaPdf.uhdb_Id = sonucDb.udhbOlcumSonucId.ToString();
+                                                    dbaPdf.hata_kod = sonucDb.sonucKodu.ToString();
+                                                    dbaPdf.hata_acIklama = sonucDb.sonucMesaji.Trim();
+                                                    dbaPdf.rapor_hata_kod = wBarkodrapor.sonucKodu.ToString().Trim();
+                                                    dbaPdf.rapor_hata_acIklama = wBarkodrapor.sonucMesaji.Trim();
+                                                    dbaPdf.belge_no = radBelgeNo;
+                                                    KNT_DBA_PDF eskiPdf = db.Query<KNT_DBA_PDF>("SELECT * FROM KNT_DBA_PDF WHERE BELGE_NO=@BELGE_NO AND UHDB_ID=@UHDB_ID AND ANAH=@ANAH", new
                                                     {
-                                                        BELGE_NO = MyPdf.belge_no,
-                                                        UHDB_ID = MyPdf.uhdb_Id,
-                                                        ANAH = MyPdf.anah
+                                                        BELGE_NO = dbaPdf.belge_no,
+                                                        UHDB_ID = dbaPdf.uhdb_Id,
+                                                        ANAH = dbaPdf.anah
                                                     }).FirstOrDefault();
-                                                    if (xdbapdf != null)
+                                                    if (eskiPdf != null)
                                                     {
-                                                        MyPdf.REF = xdbapdf.REF;
-                                                        db.Update<KNT_DBA_PDF>(MyPdf);
+                                                        dbaPdf.REF = eskiPdf.REF;
+                                                        db.Update<KNT_DBA_PDF>(dbaPdf);
                                                     }
                                                     else
                                                     {
-                                                        db.Insert<KNT_DBA_PDF>(MyPdf);
+                                                        db.Insert<KNT_DBA_PDF>(dbaPdf);
                                                     }
                                                 }
                                                 catch (Exception e)
@@ -597,9 +596,8 @@ namespace KantarWinService
                                                     File.WriteAllBytes(strFilename, wBarkodrapor.barkodluBelge);
                                                     if (this.txtkantar.runcmd.Trim() != "")
                                                     {
-                                                        ThreadStart tshparam = new ThreadStart(this.RunCmd);
-                                                        Thread tdbahparam = new Thread(tshparam);
-                                                        tdbahparam.Start();
+                                                        Thread pdfgonder = new Thread(this.RunCmd);
+                                                        pdfgonder.Start();
                                                     }
                                                 }
                                                 else
@@ -643,31 +641,31 @@ namespace KantarWinService
                                                     Application.DoEvents();
                                                     try
                                                     {
-                                                        KNT_DBA_PDF MyPdf = new KNT_DBA_PDF();
-                                                        MyPdf.REF = 0;
-                                                        MyPdf.anah = this.StrToInt(c.anah.ToString());
-                                                        MyPdf.plk = c.plk;
-                                                        MyPdf.pdf = wBarkodrapor.barkodluBelge;
-                                                        MyPdf.uhdb_Id = sonucDb.udhbOlcumSonucId.ToString();
-                                                        MyPdf.hata_kod = sonucDb.sonucKodu.ToString();
-                                                        MyPdf.hata_acIklama = sonucDb.sonucMesaji.Trim();
-                                                        MyPdf.rapor_hata_kod = wBarkodrapor.sonucKodu.ToString().Trim();
-                                                        MyPdf.rapor_hata_acIklama = wBarkodrapor.sonucMesaji.Trim();
-                                                        MyPdf.belge_no = radBelgeNo.ToString();
-                                                        KNT_DBA_PDF xdbapdf = db.Query<KNT_DBA_PDF>("SELECT * FROM KNT_DBA_PDF WHERE BELGE_NO=@BELGE_NO AND UHDB_ID=@UHDB_ID AND ANAH=@ANAH", new
+                                                        KNT_DBA_PDF dbaPdf = new KNT_DBA_PDF();
+                                                        dbaPdf.REF = 0;
+                                                        dbaPdf.anah = this.StrToInt(c.anah.ToString());
+                                                        dbaPdf.plk = c.plk;
+                                                        dbaPdf.pdf = wBarkodrapor.barkodluBelge;
+                                                        dbaPdf.uhdb_Id = sonucDb.udhbOlcumSonucId.ToString();
+                                                        dbaPdf.hata_kod = sonucDb.sonucKodu.ToString();
+                                                        dbaPdf.hata_acIklama = sonucDb.sonucMesaji.Trim();
+                                                        dbaPdf.rapor_hata_kod = wBarkodrapor.sonucKodu.ToString().Trim();
+                                                        dbaPdf.rapor_hata_acIklama = wBarkodrapor.sonucMesaji.Trim();
+                                                        dbaPdf.belge_no = radBelgeNo;
+                                                        KNT_DBA_PDF eskiPdf = db.Query<KNT_DBA_PDF>("SELECT * FROM KNT_DBA_PDF WHERE BELGE_NO=@BELGE_NO AND UHDB_ID=@UHDB_ID AND ANAH=@ANAH", new
                                                         {
-                                                            BELGE_NO = MyPdf.belge_no,
-                                                            UHDB_ID = MyPdf.uhdb_Id,
-                                                            ANAH = MyPdf.anah
+                                                            BELGE_NO = dbaPdf.belge_no,
+                                                            UHDB_ID = dbaPdf.uhdb_Id,
+                                                            ANAH = dbaPdf.anah
                                                         }).FirstOrDefault();
-                                                        if (xdbapdf != null)
+                                                        if (eskiPdf != null)
                                                         {
-                                                            MyPdf.REF = xdbapdf.REF;
-                                                            db.Update<KNT_DBA_PDF>(MyPdf);
+                                                            dbaPdf.REF = eskiPdf.REF;
+                                                            db.Update<KNT_DBA_PDF>(dbaPdf);
                                                         }
                                                         else
                                                         {
-                                                            db.Insert<KNT_DBA_PDF>(MyPdf);
+                                                            db.Insert<KNT_DBA_PDF>(dbaPdf);
                                                         }
                                                     }
                                                     catch (Exception e)
@@ -683,9 +681,8 @@ namespace KantarWinService
                                                         File.WriteAllBytes(strFilename, wBarkodrapor.barkodluBelge);
                                                         if (this.txtkantar.runcmd.Trim() != "")
                                                         {
-                                                            ThreadStart tshparam = new ThreadStart(this.RunCmd);
-                                                            Thread tdbahparam = new Thread(tshparam);
-                                                            tdbahparam.Start();
+                                                            Thread pdfgonder = new Thread(this.RunCmd);
+                                                            pdfgonder.Start();
                                                         }
                                                     }
                                                     else

@@ -83,13 +83,13 @@ namespace KantarWinService
                     // created here, so the caller cannot use it afterwards.
                     using (SqlConnection conn = connection ?? new SqlConnection(Baglan.connectionString()))
                     {
-                        string sadd6 = "";
+                        string addedWhere = "";
                         var sqlParams = new DynamicParameters();
                         // A non-blank guidstr narrows the run to that one weighing; the other
                         // filters still apply.
                         if (guidstr.Trim() != "")
                         {
-                            sadd6 += " AND (cks.GUID=@GUID)  ";
+                            addedWhere += " AND (cks.GUID=@GUID)  ";
                             sqlParams.Add("GUID", guidstr);
                             guidstr = "";
                         }
@@ -99,14 +99,14 @@ namespace KantarWinService
                         // yukletenVergiNo.
                         if (txtkantar.dba_VergiNoGonderme.Trim() == "1")
                         {
-                            sadd6 += "  AND (cks.ACK4<>'') ";
+                            addedWhere += "  AND (cks.ACK4<>'') ";
                         }
 
                         // Only rows whose PCADI2 equals this setting are handled; rows with other
                         // PCADI2 values are left alone.
                         if (txtkantar.pcadi2.Trim() != "")
                         {
-                            sadd6 += "  AND (cks.PCADI2=@PCADI2) ";
+                            addedWhere += "  AND (cks.PCADI2=@PCADI2) ";
                             sqlParams.Add("PCADI2", txtkantar.pcadi2.Trim());
                         }
 
@@ -120,7 +120,7 @@ namespace KantarWinService
                                       FROM dbo.KNT_CIKIS cks 
                                         LEFT OUTER JOIN dbo.KNT_BASF basf ON basf.KODU=cks.KULLANICIREF
 	                                    LEFT OUTER JOIN KNT_UDHB_LIMANSORGU liman ON liman.ACK=cks.ACK2
-                                        WHERE (TAR2>=GETDATE()-4) and cks.HES IN (0, 9, 200, 10001, 10002) AND LTRIM(cks.ACK)<>'' " + sadd6 + " ORDER BY cks.ANAH ";
+                                        WHERE (TAR2>=GETDATE()-4) and cks.HES IN (0, 9, 200, 10001, 10002) AND LTRIM(cks.ACK)<>'' " + addedWhere + " ORDER BY cks.ANAH ";
                         var models = conn.Query<KNT_CIKIS>(sqlString, sqlParams).ToList();
                         Application.DoEvents();
                         if (models != null && models.Count > 0)
@@ -358,8 +358,8 @@ namespace KantarWinService
                                     if (m.hes == 10001) m.hes = 0;
                                     if (m.hes == 10002) m.hes = 0;
 
-                                    decimal vlIman_Id = m.lIman_Id;
-                                    string plkAraCcektor = m.plk.ToUpper().Trim();
+                                    decimal gidecegiLimanId = m.lIman_Id;
+                                    string plkCekici = m.plk.ToUpper().Trim();
                                     string plkDorse = m.plkdorse.ToUpper().Trim();
                                     string tartimSaati = m.saat2.Trim();
                                     DateTime tartimTarihi = m.trh2;
@@ -373,12 +373,12 @@ namespace KantarWinService
                                     // "(" and yields "123", which becomes 123. Without "(" it
                                     // stays 0; with several "(", the text between the first and
                                     // second one is used.
-                                    if (vlIman_Id == 0)
+                                    if (gidecegiLimanId == 0)
                                     {
                                         string[] ar = m.ack2.Replace(")", "").Trim().Split('(');
                                         if (ar.Length > 1)
                                         {
-                                            vlIman_Id = StrToDecimal(ar[1].Replace("(", "").Trim());
+                                            gidecegiLimanId = StrToDecimal(ar[1].Replace("(", "").Trim());
                                         }
                                     }
                                    
@@ -386,10 +386,10 @@ namespace KantarWinService
                                     decimal tart2 = m.tart2;
                                     decimal net = m.net;
                                     string containerNumber = m.ack.ToUpper().Trim();// konteyner no
-                                    decimal restKasa = StrToDecimal(m.kasa.ToString().Trim());
-                                    decimal restPayLoad = StrToDecimal(m.rut.ToString().Trim());
-                                    string restMusteri = m.mus.Trim();
-                                    string restMusteriVergiNo = m.ack4.Trim();
+                                    decimal konteynerDara = StrToDecimal(m.kasa.Trim());
+                                    decimal konteynerPayLoad = StrToDecimal(m.rut.Trim());
+                                    string yukletenUnvan = m.mus.Trim();
+                                    string yukletenVergiNo = m.ack4.Trim();
 
                                     decimal tart11 = tart1;
                                     decimal tart22 = tart2;
@@ -413,7 +413,7 @@ namespace KantarWinService
                                         // There is one PDF per plate and container pair, and a
                                         // later weighing of the same pair overwrites the earlier
                                         // file.
-                                        string fileNameOn = txtkantar.dba_pdf_konum + "\\" + plkAraCcektor + "-" + containerNumber + ".pdf";
+                                        string fileNameOn = txtkantar.dba_pdf_konum + "\\" + plkCekici + "-" + containerNumber + ".pdf";
 
                                         if (m.hes == 0)
                                         {
@@ -422,33 +422,33 @@ namespace KantarWinService
                                             // container tare is taken off it. tart1 32000, tart2
                                             // 14500 and kasa 2200 give arac1BosAgirlik 14500 −
                                             // 2200 = 12300.
-                                            decimal slKtrTart = tart11;
+                                            decimal dArac = tart11;
                                             if (tart11 > tart22)
                                             {
-                                                slKtrTart = tart22;
+                                                dArac = tart22;
                                             }
                                             // A trailer plate equal to the tractor plate is sent
                                             // blank, as no trailer.
-                                            if (plkAraCcektor.Trim() == plkDorse.Trim())
+                                            if (plkCekici.Trim() == plkDorse.Trim())
                                             {
                                                 plkDorse = "";
                                             }
 
                                             try
                                             {
-                                                dbaOlcumBilgileriInput.arac1BosAgirlik = slKtrTart - restKasa; // ÇEKİCİ KASA (KG)
-                                                dbaOlcumBilgileriInput.arac1Plaka = plkAraCcektor; // İşaretlenmesi ZORUNLU
+                                                dbaOlcumBilgileriInput.arac1BosAgirlik = dArac - konteynerDara; // ÇEKİCİ KASA (KG)
+                                                dbaOlcumBilgileriInput.arac1Plaka = plkCekici; // İşaretlenmesi ZORUNLU
                                                 dbaOlcumBilgileriInput.arac2BosAgirlik = 0;
                                                 dbaOlcumBilgileriInput.arac2Plaka = plkDorse; // İşaretlenmesi ZORUNLU
                                                 dbaOlcumBilgileriInput.dbaBelgeNo = dbaBelgeNo; // İşaretlenmesi ZORUNLU
-                                                dbaOlcumBilgileriInput.gidecegiLimanId = vlIman_Id; // İşaretlenmesi ZORUNLU
+                                                dbaOlcumBilgileriInput.gidecegiLimanId = gidecegiLimanId; // İşaretlenmesi ZORUNLU
                                                 dbaOlcumBilgileriInput.kantarNo = kantarNo; // İşaretlenmesi ZORUNLU
-                                                dbaOlcumBilgileriInput.konteynerDara = restKasa;
+                                                dbaOlcumBilgileriInput.konteynerDara = konteynerDara;
                                                 dbaOlcumBilgileriInput.konteynerNo = containerNumber; // İşaretlenmesi ZORUNLU
-                                                dbaOlcumBilgileriInput.konteynerPayLoad = restPayLoad; // KASA GELMEMİŞ İKİNCİ TARTIM NET TART2 (KONTENIER NET GELEN (DARA-KAPARE - KASA)
+                                                dbaOlcumBilgileriInput.konteynerPayLoad = konteynerPayLoad; // KASA GELMEMİŞ İKİNCİ TARTIM NET TART2 (KONTENIER NET GELEN (DARA-KAPARE - KASA)
                                                 // Gross mass is net plus container tare, so net
                                                 // 17500 with kasa 2200 gives 19700.
-                                                dbaOlcumBilgileriInput.olcumSonucu = net + restKasa; // İşaretlenmesi ZORUNLU
+                                                dbaOlcumBilgileriInput.olcumSonucu = net + konteynerDara; // İşaretlenmesi ZORUNLU
                                                 dbaOlcumBilgileriInput.operatorAdSoyad = m.adisoyad.Trim(); // İşaretlenmesi ZORUNLU
                                                 dbaOlcumBilgileriInput.operatorNo = yetkiBelgeNo; // İşaretlenmesi ZORUNLU
                                                 dbaOlcumBilgileriInput.operatorTcNo = m.sIcIlno.Trim(); // İşaretlenmesi ZORUNLU
@@ -457,8 +457,8 @@ namespace KantarWinService
                                                 // separately as the SAAT2 text.
                                                 dbaOlcumBilgileriInput.tartimTarihi = tartimTarihi.Date; // İşaretlenmesi ZORUNLU
                                                 dbaOlcumBilgileriInput.turu = yetkiBelgeTuru; // İşaretlenmesi ZORUNLU
-                                                dbaOlcumBilgileriInput.yukletenUnvan = restMusteri; // İşaretlenmesi ZORUNLU
-                                                dbaOlcumBilgileriInput.yukletenVergiNo =  restMusteriVergiNo; // İşaretlenmesi ZORUNLU
+                                                dbaOlcumBilgileriInput.yukletenUnvan = yukletenUnvan; // İşaretlenmesi ZORUNLU
+                                                dbaOlcumBilgileriInput.yukletenVergiNo =  yukletenVergiNo; // İşaretlenmesi ZORUNLU
                                                 dbaOlcumBilgileriInput.resimOn = resimOn; //Barkod varsa ÖN kısımda, yoksa arka kısımda gözükecektir
                                                 dbaOlcumBilgileriInput.resimArka = resimArka; //Barkod varsa arka kısımda, yoksa ön kısımda gözükecektir
                                             }
@@ -484,7 +484,7 @@ namespace KantarWinService
                                                     // is outside the selection, so the row is not picked
                                                     // up again.
                                                     conn.Update<KNT_CIKIS>(m);
-                                                    MemoYaz("1. HES=0 > PLAKA NO :" + m.plk.Trim() + "  UDHB_ID:" + dbaOlcumBilgileriSonuc.udhbOlcumSonucId.ToString() + " FILE=" + fileNameOn + " Tart1=[" + (slKtrTart - restKasa).ToString() + "]  işlendi..", "", true, false, conn, 0, m.anah);
+                                                    MemoYaz("1. HES=0 > PLAKA NO :" + m.plk.Trim() + "  UDHB_ID:" + dbaOlcumBilgileriSonuc.udhbOlcumSonucId.ToString() + " FILE=" + fileNameOn + " Tart1=[" + (dArac - konteynerDara).ToString() + "]  işlendi..", "", true, false, conn, 0, m.anah);
                                                     try
                                                     {
                                                         UdhbDbaService.dbaBarkodluBelgeSonuc belge = client.edkBarkodluDbaBelgeRaporIndir(user, dbaBelgeNo);
@@ -513,32 +513,32 @@ namespace KantarWinService
                                                         // pdf tabloya insert ediliyor.
                                                         try
                                                         {
-                                                            KNT_DBA_PDF dBA_PDF = new KNT_DBA_PDF();
-                                                            dBA_PDF.REF = 0;
-                                                            dBA_PDF.anah = StrToInt(m.anah.ToString());
-                                                            dBA_PDF.plk = m.plk;
-                                                            dBA_PDF.pdf = belge.barkodluBelge;
-                                                            dBA_PDF.uhdb_Id = dbaOlcumBilgileriSonuc.udhbOlcumSonucId.ToString();
-                                                            dBA_PDF.hata_kod = dbaOlcumBilgileriSonuc.sonucKodu.ToString();
-                                                            dBA_PDF.hata_acIklama = dbaOlcumBilgileriSonuc.sonucMesaji.Trim();
-                                                            dBA_PDF.rapor_hata_kod = belge.sonucKodu.ToString().Trim();
-                                                            dBA_PDF.rapor_hata_acIklama = belge.sonucMesaji.Trim();
-                                                            dBA_PDF.belge_no = dbaBelgeNo.ToString();
+                                                            KNT_DBA_PDF dbaPdf = new KNT_DBA_PDF();
+                                                            dbaPdf.REF = 0;
+                                                            dbaPdf.anah = StrToInt(m.anah.ToString());
+                                                            dbaPdf.plk = m.plk;
+                                                            dbaPdf.pdf = belge.barkodluBelge;
+                                                            dbaPdf.uhdb_Id = dbaOlcumBilgileriSonuc.udhbOlcumSonucId.ToString();
+                                                            dbaPdf.hata_kod = dbaOlcumBilgileriSonuc.sonucKodu.ToString();
+                                                            dbaPdf.hata_acIklama = dbaOlcumBilgileriSonuc.sonucMesaji.Trim();
+                                                            dbaPdf.rapor_hata_kod = belge.sonucKodu.ToString().Trim();
+                                                            dbaPdf.rapor_hata_acIklama = belge.sonucMesaji.Trim();
+                                                            dbaPdf.belge_no = dbaBelgeNo;
 
                                                             // The PDF row is keyed by document number, service
                                                             // ID and ANAH. A match is updated in place,
                                                             // otherwise a new row is inserted. If no report came
                                                             // back, this block throws and only the log records
                                                             // it.
-                                                            var pDF1 = conn.Query<KNT_DBA_PDF>("SELECT * FROM KNT_DBA_PDF WHERE BELGE_NO=@BELGE_NO AND UHDB_ID=@UHDB_ID AND ANAH=@ANAH", new { BELGE_NO = dBA_PDF.belge_no, UHDB_ID = dBA_PDF.uhdb_Id, ANAH = dBA_PDF.anah }).FirstOrDefault();
-                                                            if (pDF1 != null)
+                                                            var eskiPdf = conn.Query<KNT_DBA_PDF>("SELECT * FROM KNT_DBA_PDF WHERE BELGE_NO=@BELGE_NO AND UHDB_ID=@UHDB_ID AND ANAH=@ANAH", new { BELGE_NO = dbaPdf.belge_no, UHDB_ID = dbaPdf.uhdb_Id, ANAH = dbaPdf.anah }).FirstOrDefault();
+                                                            if (eskiPdf != null)
                                                             {
-                                                                dBA_PDF.REF = pDF1.REF;
-                                                                conn.Update<KNT_DBA_PDF>(dBA_PDF);
+                                                                dbaPdf.REF = eskiPdf.REF;
+                                                                conn.Update<KNT_DBA_PDF>(dbaPdf);
                                                             }
                                                             else
                                                             {
-                                                                conn.Insert<KNT_DBA_PDF>(dBA_PDF);
+                                                                conn.Insert<KNT_DBA_PDF>(dbaPdf);
                                                             }
                                                         }
                                                         catch (Exception ex2)
@@ -564,8 +564,8 @@ namespace KantarWinService
                                                             }
                                                             if (txtkantar.runcmd.Trim() != "")
                                                             {
-                                                                Thread pdfgosder = new Thread(RunCmd);
-                                                                pdfgosder.Start();
+                                                                Thread pdfgonder = new Thread(RunCmd);
+                                                                pdfgonder.Start();
                                                             }
                                                             Application.DoEvents();
                                                         }
@@ -621,28 +621,28 @@ namespace KantarWinService
                                                                 }
                                                                 try
                                                                 {
-                                                                    KNT_DBA_PDF dBA_PDF = new KNT_DBA_PDF();
-                                                                    dBA_PDF.REF = 0;
-                                                                    dBA_PDF.anah = StrToInt(m.anah.ToString());
-                                                                    dBA_PDF.plk = m.plk;
-                                                                    dBA_PDF.pdf = belge.barkodluBelge;
-                                                                    dBA_PDF.uhdb_Id = dbaOlcumBilgileriSonuc.udhbOlcumSonucId.ToString();
-                                                                    dBA_PDF.hata_kod = dbaOlcumBilgileriSonuc.sonucKodu.ToString();
-                                                                    dBA_PDF.hata_acIklama = dbaOlcumBilgileriSonuc.sonucMesaji.Trim();
-                                                                    dBA_PDF.rapor_hata_kod = belge.sonucKodu.ToString().Trim();
-                                                                    dBA_PDF.rapor_hata_acIklama = belge.sonucMesaji.Trim();
-                                                                    dBA_PDF.belge_no = dbaBelgeNo.ToString();
+                                                                    KNT_DBA_PDF dbaPdf = new KNT_DBA_PDF();
+                                                                    dbaPdf.REF = 0;
+                                                                    dbaPdf.anah = StrToInt(m.anah.ToString());
+                                                                    dbaPdf.plk = m.plk;
+                                                                    dbaPdf.pdf = belge.barkodluBelge;
+                                                                    dbaPdf.uhdb_Id = dbaOlcumBilgileriSonuc.udhbOlcumSonucId.ToString();
+                                                                    dbaPdf.hata_kod = dbaOlcumBilgileriSonuc.sonucKodu.ToString();
+                                                                    dbaPdf.hata_acIklama = dbaOlcumBilgileriSonuc.sonucMesaji.Trim();
+                                                                    dbaPdf.rapor_hata_kod = belge.sonucKodu.ToString().Trim();
+                                                                    dbaPdf.rapor_hata_acIklama = belge.sonucMesaji.Trim();
+                                                                    dbaPdf.belge_no = dbaBelgeNo;
 
-                                                                    var pDF1 = conn.Query<KNT_DBA_PDF>("SELECT * FROM KNT_DBA_PDF WHERE BELGE_NO=@BELGE_NO AND UHDB_ID=@UHDB_ID AND ANAH=@ANAH", new { BELGE_NO = dBA_PDF.belge_no, UHDB_ID = dBA_PDF.uhdb_Id, ANAH = dBA_PDF.anah }).FirstOrDefault();
+                                                                    var eskiPdf = conn.Query<KNT_DBA_PDF>("SELECT * FROM KNT_DBA_PDF WHERE BELGE_NO=@BELGE_NO AND UHDB_ID=@UHDB_ID AND ANAH=@ANAH", new { BELGE_NO = dbaPdf.belge_no, UHDB_ID = dbaPdf.uhdb_Id, ANAH = dbaPdf.anah }).FirstOrDefault();
                                                                     Application.DoEvents();
-                                                                    if (pDF1 != null)
+                                                                    if (eskiPdf != null)
                                                                     {
-                                                                        dBA_PDF.REF = pDF1.REF;
-                                                                        conn.Update<KNT_DBA_PDF>(dBA_PDF);
+                                                                        dbaPdf.REF = eskiPdf.REF;
+                                                                        conn.Update<KNT_DBA_PDF>(dbaPdf);
                                                                     }
                                                                     else
                                                                     {
-                                                                        conn.Insert<KNT_DBA_PDF>(dBA_PDF);
+                                                                        conn.Insert<KNT_DBA_PDF>(dbaPdf);
                                                                     }
                                                                     Application.DoEvents();
                                                                 }
@@ -662,7 +662,7 @@ namespace KantarWinService
                                                         // Any other rejection is only logged. HES stays as
                                                         // stored, so the row is resent on each run while it
                                                         // is within the four-day window.
-                                                        MemoYaz("2. HES=0 > PLAKA NO :[" + m.plk + "]  ANAH=[" + m.anah.ToString() + "]  SONUC:[" + SonucMesaji + "]  KODU:" + dbaOlcumBilgileriSonuc.sonucKodu.ToString() + " FILE=" + fileNameOn + " Tart1=[" + (slKtrTart - restKasa).ToString() + "] ", "", true, false, conn, 0, m.anah);
+                                                        MemoYaz("2. HES=0 > PLAKA NO :[" + m.plk + "]  ANAH=[" + m.anah.ToString() + "]  SONUC:[" + SonucMesaji + "]  KODU:" + dbaOlcumBilgileriSonuc.sonucKodu.ToString() + " FILE=" + fileNameOn + " Tart1=[" + (dArac - konteynerDara).ToString() + "] ", "", true, false, conn, 0, m.anah);
                                                     }
                                                 }
 
@@ -683,34 +683,34 @@ namespace KantarWinService
                                             try
                                             {
                                                 UdhbDbaService.dbaOlcumBilgileriGuncellemeInput dbaOlcumBilgileriGuncellemeInput = new UdhbDbaService.dbaOlcumBilgileriGuncellemeInput();
-                                                decimal slKtrTart = tart11;
+                                                decimal dArac = tart11;
                                                 if (tart11 > tart22)
                                                 {
-                                                    slKtrTart = tart22;
+                                                    dArac = tart22;
                                                 }
 
-                                                if (plkAraCcektor.Trim() == plkDorse.Trim())
+                                                if (plkCekici.Trim() == plkDorse.Trim())
                                                 {
                                                     plkDorse = "";
                                                 }
 
-                                                dbaOlcumBilgileriGuncellemeInput.arac1BosAgirlik = slKtrTart - restKasa; // İşaretlenmesi ZORUNLU
-                                                dbaOlcumBilgileriGuncellemeInput.arac1Plaka = plkAraCcektor; // İşaretlenmesi ZORUNLU
+                                                dbaOlcumBilgileriGuncellemeInput.arac1BosAgirlik = dArac - konteynerDara; // İşaretlenmesi ZORUNLU
+                                                dbaOlcumBilgileriGuncellemeInput.arac1Plaka = plkCekici; // İşaretlenmesi ZORUNLU
                                                 dbaOlcumBilgileriGuncellemeInput.arac2BosAgirlik = 0;
                                                 dbaOlcumBilgileriGuncellemeInput.arac2Plaka = plkDorse; // İşaretlenmesi ZORUNLU
                                                 dbaOlcumBilgileriGuncellemeInput.dbaOlcumId = m.fIsref;
-                                                dbaOlcumBilgileriGuncellemeInput.gidecegiLimanId = vlIman_Id; // İşaretlenmesi ZORUNLU
+                                                dbaOlcumBilgileriGuncellemeInput.gidecegiLimanId = gidecegiLimanId; // İşaretlenmesi ZORUNLU
                                                 dbaOlcumBilgileriGuncellemeInput.kantarNo = kantarNo; // İşaretlenmesi ZORUNLU
-                                                dbaOlcumBilgileriGuncellemeInput.konteynerDara = restKasa;
+                                                dbaOlcumBilgileriGuncellemeInput.konteynerDara = konteynerDara;
                                                 dbaOlcumBilgileriGuncellemeInput.konteynerNo = containerNumber; // İşaretlenmesi ZORUNLU
-                                                dbaOlcumBilgileriGuncellemeInput.konteynerPayLoad = restPayLoad; // KASA GELMEMİŞ İKİNCİ TARTIM NET TART2 (KONTENIER NET GELEN (DARA-KAPARE - KASA)
-                                                dbaOlcumBilgileriGuncellemeInput.olcumSonucu = net + restKasa; // İşaretlenmesi ZORUNLU
+                                                dbaOlcumBilgileriGuncellemeInput.konteynerPayLoad = konteynerPayLoad; // KASA GELMEMİŞ İKİNCİ TARTIM NET TART2 (KONTENIER NET GELEN (DARA-KAPARE - KASA)
+                                                dbaOlcumBilgileriGuncellemeInput.olcumSonucu = net + konteynerDara; // İşaretlenmesi ZORUNLU
                                                 dbaOlcumBilgileriGuncellemeInput.operatorAdSoyad = m.adisoyad.Trim(); // İşaretlenmesi ZORUNLU
                                                 dbaOlcumBilgileriGuncellemeInput.operatorNo = yetkiBelgeNo; // İşaretlenmesi ZORUNLU
                                                 dbaOlcumBilgileriGuncellemeInput.operatorTcNo = m.sIcIlno.Trim(); // İşaretlenmesi ZORUNLU
                                                 dbaOlcumBilgileriGuncellemeInput.turu = yetkiBelgeTuru; // İşaretlenmesi ZORUNLU
-                                                dbaOlcumBilgileriGuncellemeInput.yukletenUnvan = restMusteri; // İşaretlenmesi ZORUNLU
-                                                dbaOlcumBilgileriGuncellemeInput.yukletenVergiNo = restMusteriVergiNo; // İşaretlenmesi ZORUNLU
+                                                dbaOlcumBilgileriGuncellemeInput.yukletenUnvan = yukletenUnvan; // İşaretlenmesi ZORUNLU
+                                                dbaOlcumBilgileriGuncellemeInput.yukletenVergiNo = yukletenVergiNo; // İşaretlenmesi ZORUNLU
 
 
                                                 // The service ID goes both in the input and as its
@@ -721,7 +721,7 @@ namespace KantarWinService
                                                 {
                                                     m.hes = 1;
                                                     conn.Update<KNT_CIKIS>(m);
-                                                    MemoYaz("Line:2620. HES=9 > PLAKA NO :" + m.plk + "  UDHB_ID:" + dbaOlcumBilgileriSonuc.udhbOlcumSonucId.ToString() + " FILE=" + fileNameOn + " Tart1=[" + (slKtrTart - restKasa).ToString() + "]  guncellendi..", "", true, false, conn, 0, 0);
+                                                    MemoYaz("Line:2620. HES=9 > PLAKA NO :" + m.plk + "  UDHB_ID:" + dbaOlcumBilgileriSonuc.udhbOlcumSonucId.ToString() + " FILE=" + fileNameOn + " Tart1=[" + (dArac - konteynerDara).ToString() + "]  guncellendi..", "", true, false, conn, 0, 0);
                                                     try
                                                     {
                                                         // The report is requested with the number rebuilt
@@ -751,28 +751,28 @@ namespace KantarWinService
 
                                                         try
                                                         {
-                                                            KNT_DBA_PDF dBA_PDF = new KNT_DBA_PDF();
-                                                            dBA_PDF.REF = 0;
-                                                            dBA_PDF.anah = StrToInt(m.anah.ToString());
-                                                            dBA_PDF.plk = m.plk;
-                                                            dBA_PDF.pdf = belge.barkodluBelge;
-                                                            dBA_PDF.uhdb_Id = dbaOlcumBilgileriSonuc.udhbOlcumSonucId.ToString();
-                                                            dBA_PDF.hata_kod = dbaOlcumBilgileriSonuc.sonucKodu.ToString();
-                                                            dBA_PDF.hata_acIklama = dbaOlcumBilgileriSonuc.sonucMesaji.Trim();
-                                                            dBA_PDF.rapor_hata_kod = belge.sonucKodu.ToString().Trim();
-                                                            dBA_PDF.rapor_hata_acIklama = belge.sonucMesaji.Trim();
-                                                            dBA_PDF.belge_no = dbaBelgeNo.ToString();
+                                                            KNT_DBA_PDF dbaPdf = new KNT_DBA_PDF();
+                                                            dbaPdf.REF = 0;
+                                                            dbaPdf.anah = StrToInt(m.anah.ToString());
+                                                            dbaPdf.plk = m.plk;
+                                                            dbaPdf.pdf = belge.barkodluBelge;
+                                                            dbaPdf.uhdb_Id = dbaOlcumBilgileriSonuc.udhbOlcumSonucId.ToString();
+                                                            dbaPdf.hata_kod = dbaOlcumBilgileriSonuc.sonucKodu.ToString();
+                                                            dbaPdf.hata_acIklama = dbaOlcumBilgileriSonuc.sonucMesaji.Trim();
+                                                            dbaPdf.rapor_hata_kod = belge.sonucKodu.ToString().Trim();
+                                                            dbaPdf.rapor_hata_acIklama = belge.sonucMesaji.Trim();
+                                                            dbaPdf.belge_no = dbaBelgeNo;
 
                                                             
-                                                            var pDF1 = conn.Query<KNT_DBA_PDF>("SELECT * FROM KNT_DBA_PDF WHERE BELGE_NO=@BELGE_NO AND UHDB_ID=@UHDB_ID AND ANAH=@ANAH", new { BELGE_NO = dBA_PDF.belge_no, UHDB_ID = dBA_PDF.uhdb_Id, ANAH = dBA_PDF.anah }).FirstOrDefault();
-                                                            if (pDF1 != null)
+                                                            var eskiPdf = conn.Query<KNT_DBA_PDF>("SELECT * FROM KNT_DBA_PDF WHERE BELGE_NO=@BELGE_NO AND UHDB_ID=@UHDB_ID AND ANAH=@ANAH", new { BELGE_NO = dbaPdf.belge_no, UHDB_ID = dbaPdf.uhdb_Id, ANAH = dbaPdf.anah }).FirstOrDefault();
+                                                            if (eskiPdf != null)
                                                             {
-                                                                dBA_PDF.REF = pDF1.REF;
-                                                                conn.Update<KNT_DBA_PDF>(dBA_PDF);
+                                                                dbaPdf.REF = eskiPdf.REF;
+                                                                conn.Update<KNT_DBA_PDF>(dbaPdf);
                                                             }
                                                             else
                                                             {
-                                                                conn.Insert<KNT_DBA_PDF>(dBA_PDF);
+                                                                conn.Insert<KNT_DBA_PDF>(dbaPdf);
                                                             }
                                                         }
                                                         catch (Exception ex2)
@@ -796,8 +796,8 @@ namespace KantarWinService
                                                                 notifyIconPrint.ShowBalloonTip(2, "PDF :" + fileNameOn, "PDF Geldi", ToolTipIcon.Info);
                                                             }
                                                             if (txtkantar.runcmd.Trim() != "") {
-                                                                Thread pdfgosder = new Thread(RunCmd);
-                                                                pdfgosder.Start(); 
+                                                                Thread pdfgonder = new Thread(RunCmd);
+                                                                pdfgonder.Start(); 
                                                             }
                                                         }
                                                         else
@@ -848,27 +848,27 @@ namespace KantarWinService
 
                                                             try
                                                             {
-                                                                KNT_DBA_PDF dBA_PDF = new KNT_DBA_PDF();
-                                                                dBA_PDF.REF = 0;
-                                                                dBA_PDF.anah = StrToInt(m.anah.ToString());
-                                                                dBA_PDF.plk = m.plk;
-                                                                dBA_PDF.pdf = belge.barkodluBelge;
-                                                                dBA_PDF.uhdb_Id = dbaOlcumBilgileriSonuc.udhbOlcumSonucId.ToString();
-                                                                dBA_PDF.hata_kod = dbaOlcumBilgileriSonuc.sonucKodu.ToString();
-                                                                dBA_PDF.hata_acIklama = dbaOlcumBilgileriSonuc.sonucMesaji.Trim();
-                                                                dBA_PDF.rapor_hata_kod = belge.sonucKodu.ToString().Trim();
-                                                                dBA_PDF.rapor_hata_acIklama = belge.sonucMesaji.Trim();
-                                                                dBA_PDF.belge_no = dbaBelgeNo.ToString();
+                                                                KNT_DBA_PDF dbaPdf = new KNT_DBA_PDF();
+                                                                dbaPdf.REF = 0;
+                                                                dbaPdf.anah = StrToInt(m.anah.ToString());
+                                                                dbaPdf.plk = m.plk;
+                                                                dbaPdf.pdf = belge.barkodluBelge;
+                                                                dbaPdf.uhdb_Id = dbaOlcumBilgileriSonuc.udhbOlcumSonucId.ToString();
+                                                                dbaPdf.hata_kod = dbaOlcumBilgileriSonuc.sonucKodu.ToString();
+                                                                dbaPdf.hata_acIklama = dbaOlcumBilgileriSonuc.sonucMesaji.Trim();
+                                                                dbaPdf.rapor_hata_kod = belge.sonucKodu.ToString().Trim();
+                                                                dbaPdf.rapor_hata_acIklama = belge.sonucMesaji.Trim();
+                                                                dbaPdf.belge_no = dbaBelgeNo;
 
-                                                                var pDF1 = conn.Query<KNT_DBA_PDF>("SELECT * FROM KNT_DBA_PDF WHERE BELGE_NO=@BELGE_NO AND UHDB_ID=@UHDB_ID AND ANAH=@ANAH", new { BELGE_NO = dBA_PDF.belge_no, UHDB_ID = dBA_PDF.uhdb_Id, ANAH = dBA_PDF.anah }).FirstOrDefault();
-                                                                if (pDF1 != null)
+                                                                var eskiPdf = conn.Query<KNT_DBA_PDF>("SELECT * FROM KNT_DBA_PDF WHERE BELGE_NO=@BELGE_NO AND UHDB_ID=@UHDB_ID AND ANAH=@ANAH", new { BELGE_NO = dbaPdf.belge_no, UHDB_ID = dbaPdf.uhdb_Id, ANAH = dbaPdf.anah }).FirstOrDefault();
+                                                                if (eskiPdf != null)
                                                                 {
-                                                                    dBA_PDF.REF = pDF1.REF;
-                                                                    conn.Update<KNT_DBA_PDF>(dBA_PDF);
+                                                                    dbaPdf.REF = eskiPdf.REF;
+                                                                    conn.Update<KNT_DBA_PDF>(dbaPdf);
                                                                 }
                                                                 else
                                                                 {
-                                                                    conn.Insert<KNT_DBA_PDF>(dBA_PDF);
+                                                                    conn.Insert<KNT_DBA_PDF>(dbaPdf);
                                                                 }
                                                             }
                                                             catch (Exception ex2)
@@ -889,8 +889,8 @@ namespace KantarWinService
                                                                 }
                                                                 if (txtkantar.runcmd.Trim() != "")
                                                                 {
-                                                                    Thread pdfgosder = new Thread(RunCmd);
-                                                                    pdfgosder.Start();
+                                                                    Thread pdfgonder = new Thread(RunCmd);
+                                                                    pdfgonder.Start();
                                                                 }
                                                             }
                                                             else
