@@ -61,7 +61,7 @@ namespace KantarWinService
                                 // the whole loop runs inside this one call.
                                 Application.DoEvents();
                                 string guId = r.guId.Trim();
-                                string islemtipi = KantarWinService.Tools.tools.ConvertTurkishChar(r.kodu.ToLower());
+                                string islemtipi = tools.ConvertTurkishChar(r.kodu.ToLower());
                                 // Only the exact value "satis", after lower-casing and
                                 // ConvertTurkishChar, selects the first code pair below. Every
                                 // other value, including this blank default, takes the else
@@ -90,14 +90,14 @@ namespace KantarWinService
                                     IRS.islem_tipi = 6;
                                 }
 
-                                IRS.belge_tarihi = (DateTime)r.tar2;
+                                IRS.belge_tarihi = r.tar2;
                                 IRS.belge_saati = r.saat2;
                                 IRS.cari_kodu = r.kodu2;
                                 IRS.cari_ad_unvan = r.mus;
                                 IRS.belge_no = r.mak;
-                                IRS.aciklama = string.Format("tipi={0}  Plaka:{1} mak={2} 1.kg={3} 2.Kg={4}  net={5}", islemtipi, r.plk, r.mak, (int)r.tart1, (int)r.tart2, (int)r.net); ;
+                                IRS.aciklama = string.Format("tipi={0}  Plaka:{1} mak={2} 1.kg={3} 2.Kg={4}  net={5}", islemtipi, r.plk, r.mak, (int)r.tart1, (int)r.tart2, (int)r.net);
                                 IRS.satis_temsilcisi = r.adisoyad;
-                                IRS.teslim_tarihi = (DateTime)r.tar2;
+                                IRS.teslim_tarihi = r.tar2;
                                 // The guid stored here is the key that finds this header again on
                                 // a later run.
                                 IRS.islem_notu = guId.Trim();
@@ -111,14 +111,14 @@ namespace KantarWinService
                                     IRS.dorse_no = guId.Trim();
                                 }
 
-                                IRSD.belge_tarihi = (DateTime)r.tar2;
+                                IRSD.belge_tarihi = r.tar2;
                                 IRSD.cari_kodu = r.kodu2;
                                 IRSD.cari_ad_unvan = r.mus;
                                 IRSD.belge_no = r.mak;
                                 IRSD.mlz_grubu = stok.ACK2.Trim();
                                 IRSD.mlz_kodu = stok.REF.ToString();
                                 IRSD.mlz_tanim = r.CINS.Trim();
-                                IRSD.birim = stok.BIRIM.Trim(); ;
+                                IRSD.birim = stok.BIRIM.Trim();
                                 IRSD.miktar = (float)r.net;
                                 // The partner record gets tons when the stock unit is "ton". For
                                 // example, net 24500 kg becomes 24.5, while a zero or negative net
@@ -135,13 +135,13 @@ namespace KantarWinService
 
                                 IRSD.satis_temsilcisi = r.adisoyad;
                                 IRSD.islem_tipi = IRS.islem_tipi;
-                                IRSD.yedek_kod1 = r.kodu1.Trim(); ;
+                                IRSD.yedek_kod1 = r.kodu1.Trim();
                                 IRSD.personel = r.adisoyad;
                                 IRSD.detay_islem_kodu = IRS.islem_kodu;
-                                IRSD.teslim_tarihi = (DateTime)r.tar2;
+                                IRSD.teslim_tarihi = r.tar2;
                                 IRSD.girilen_miktar = IRSD.miktar;
                                 IRSD.girilen_birim = IRSD.birim;
-                                IRSD.barkod = stok.BARKOD1.Trim(); ;
+                                IRSD.barkod = stok.BARKOD1.Trim();
                                 // This detail field holds the same guid as the header's
                                 // islem_notu. It is the lookup key for the detail row on later
                                 // runs.
@@ -205,7 +205,7 @@ namespace KantarWinService
                                              "SELECT TOP 1 * FROM tbl_irsaliye where islem_notu=@islemNotu",
                                              new
                                              {
-                                                 islemNotu = (string)guId.Trim(),
+                                                 islemNotu = guId.Trim(),
                                              },
                                              transaction);
                                             if ((IRS0 != null) && (IRS0.ref_no > 0))
@@ -218,7 +218,7 @@ namespace KantarWinService
                                                 "SELECT TOP 1 * FROM tbl_irsaliye_detay where detay_nakliye_bilgisi=@islemNotu",
                                                 new
                                                 {
-                                                    islemNotu = (string)guId.Trim(),
+                                                    islemNotu = guId.Trim(),
                                                 },
                                                 transaction);
                                             if ((IRSD0 != null) && (IRSD0.ref_no > 0))
@@ -231,7 +231,7 @@ namespace KantarWinService
                                                 // row's refer_no.
                                                 if (refer_no == 0)
                                                 {
-                                                    refer_no = (Int64)IRSD0.refer_no;
+                                                    refer_no = IRSD0.refer_no;
                                                     IRS.ref_no = refer_no;
                                                 }
                                             }
@@ -256,7 +256,7 @@ namespace KantarWinService
                                                 // The update path counts as success regardless of
                                                 // how many rows either update reports.
                                                 con.Update<tbl_irsaliye>(IRS, transaction);
-                                                var res1 = con.Update<tbl_irsaliye_detay>(IRSD, transaction);
+                                                con.Update<tbl_irsaliye_detay>(IRSD, transaction);
 
                                                 isknowinsert = true;
                                             }
@@ -387,7 +387,7 @@ namespace KantarWinService
                                 string outErrMessage = "";
 
                                 string guId = r.guId.Trim();
-                                string islemtipi = KantarWinService.Tools.tools.ConvertTurkishChar(r.kodu.ToLower());
+                                string islemtipi = tools.ConvertTurkishChar(r.kodu.ToLower());
 
                                 SovosTextModel mod = new SovosTextModel();
                                 try
@@ -403,7 +403,7 @@ namespace KantarWinService
                                         "SELECT TOP 1 * FROM KNT_FIRMA where KOD=@kodu2",
                                         new
                                         {
-                                            kodu2 = (string)r.kodu2.Trim()
+                                            kodu2 = r.kodu2.Trim()
                                         });
                                     if (mfirma == null) mfirma = new KNT_FIRMA();
 
@@ -411,7 +411,7 @@ namespace KantarWinService
                                     // while the model is built is caught per weighing at the outer
                                     // catch, so that weighing is skipped and logged.
                                     string[] asplit = adsoyadayir(r.gel.Trim());
-                                    string[] mslpit = adsoyadayir(mfirma.ILGILI.Trim());
+                                    string[] msplit = adsoyadayir(mfirma.ILGILI.Trim());
 
 
                                     mod._vknTckn = txtkantar.specialcode1.Trim();   //firmavkn	
@@ -487,8 +487,8 @@ namespace KantarWinService
                                     mod._musteri._telefon = mfirma.TEL.Trim();
                                     mod._musteri._fax = "";
                                     mod._musteri._eposta = mfirma.EPOSTA.Trim();
-                                    mod._musteri._yetkili_adi = mslpit[0].Trim();
-                                    mod._musteri._yetkili_soyadi = mslpit[1].Trim();
+                                    mod._musteri._yetkili_adi = msplit[0].Trim();
+                                    mod._musteri._yetkili_soyadi = msplit[1].Trim();
                                     mod._musteri._websiteUri = mfirma.ACK2.Trim();
 
                                     // The delivery party is a field-by-field copy of the customer.
@@ -539,8 +539,7 @@ namespace KantarWinService
                                             }
                                         }
 
-                                        var sove = new Entegre_eirsaliyeler.SovosModel.SovosService.DespatchWebService();
-                                        retModel = sove.IrsaliyeGonder(mod, CheckedSSL(), sqlCon);
+                                        retModel = new Entegre_eirsaliyeler.SovosModel.SovosService.DespatchWebService().IrsaliyeGonder(mod, CheckedSSL(), sqlCon);
 
                                         // Only a status of exactly "ok" counts as sent. Any other
                                         // status leaves HES at 0, so the weighing is sent again on
@@ -561,7 +560,7 @@ namespace KantarWinService
                                             // knt_emakedispatch row is inserted. If that insert
                                             // throws, the weighing keeps HES=1 and is not resent,
                                             // and the error is only logged.
-                                            var res1 = sqlCon.Update(r);
+                                            sqlCon.Update(r);
 
                                             // Mirrors the sent note and the returned number and
                                             // UUID into a local table. Both cikis_anah and
@@ -601,7 +600,7 @@ namespace KantarWinService
                                                 operator_adi = r.KULLANICIREF
                                             };
 
-                                            long nosatiremak = sqlCon.Insert<knt_emakedispatch>(emakiesle);
+                                            sqlCon.Insert<knt_emakedispatch>(emakiesle);
 
 
                                             MemoYaz(string.Format("Irsaliye Plaka:{0}  Mak:{1}  anah:{2} işlendi", r.plk, r.mak, r.anah), string.Format("Plaka:{0}  Mak:{1}  anah:{2} işlendi", r.plk, r.mak, r.anah), true, false, sqlCon);
@@ -624,18 +623,15 @@ namespace KantarWinService
                                     {
                                         // For a ProcessingFault the logged text comes from the
                                         // fault detail, not from the exception message.
-                                        string ex3str = ex3.Detail.Message.Trim();
-                                        outErrMessage = ex3str;
+                                        outErrMessage = ex3.Detail.Message.Trim();
                                     }
                                     catch (System.ServiceModel.FaultException ex2)
                                     {
-                                        string ex2str = ex2.Message.Trim();
-                                        outErrMessage = ex2str;
+                                        outErrMessage = ex2.Message.Trim();
                                     }
                                     catch (Exception ex1)
                                     {
-                                        string ex1str = ex1.Message.Trim();
-                                        outErrMessage = ex1str;
+                                        outErrMessage = ex1.Message.Trim();
                                         // Only unexpected exceptions also write the full exception
                                         // text, including the stack trace, to the log.
                                         MemoYaz(ex1.ToString(), "", false);
@@ -643,8 +639,7 @@ namespace KantarWinService
                                 }
                                 catch (Exception ex3os)
                                 {
-                                    string s3osstr = ex3os.Message.Trim();
-                                    outErrMessage = s3osstr;
+                                    outErrMessage = ex3os.Message.Trim();
                                 }
 
                                 // One log entry is written per failed weighing. Its HES stays 0,
