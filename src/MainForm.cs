@@ -69,12 +69,8 @@ namespace KantarWinService
             timerPrint.Enabled = false;
             timerPrint.Start();
 
-            bool vu = true;
-            if (vu)
-            {
-                notifyIconPrint.ContextMenuStrip = this.contextMenuStrip;
-                notifyIconPrint.ShowBalloonTip(2, "Veri Okuma Başladı", "KantarWinService" + BuildVersion + " Servisi Aktif...", ToolTipIcon.Info);
-            }
+            notifyIconPrint.ContextMenuStrip = this.contextMenuStrip;
+            notifyIconPrint.ShowBalloonTip(2, "Veri Okuma Başladı", "KantarWinService" + BuildVersion + " Servisi Aktif...", ToolTipIcon.Info);
 
             UpdateAkilliDB();
 
@@ -82,7 +78,7 @@ namespace KantarWinService
             // The double-click handler only skips login while datelogin is after today.
             datelogin = DateTime.Now.AddDays(-3);
             dateCreateDelivery = DateTime.Now.AddSeconds(5);
-            datetimer = DateTime.Now.AddSeconds(2); ;
+            datetimer = DateTime.Now.AddSeconds(2);
         }
 
         /// <summary>
@@ -103,26 +99,26 @@ namespace KantarWinService
         /// </summary>
         private void notifyIconPrint_DoubleClick(object sender, EventArgs e)
         {
-            bool vu = false;
+            bool checkLoginForm = false;
             if (datelogin > DateTime.Today)
             {
-                vu = true;
+                checkLoginForm = true;
             }
             else
             {
                 FormLogin f = new FormLogin();
                 f.BuildVersion = BuildVersion;
                 f.ShowDialog();
-                vu = f.closeResult;
+                checkLoginForm = f.closeResult;
                 f.Close();
                 f.Dispose();
             }
 
-            if (vu)
+            if (checkLoginForm)
             {
                 // A successful login skips the login form on double-click for the next ten days.
                 datelogin = DateTime.Today.AddDays(10);
-                datetimer = DateTime.Now.AddMinutes(10); ;
+                datetimer = DateTime.Now.AddMinutes(10);
                 this.Show();
             }
             else
@@ -281,7 +277,7 @@ namespace KantarWinService
                         {
                             try
                             {
-                                int vv = new KantarWinService.Tools.helper().CreateDelivery(row, conn);
+                                new helper().CreateDelivery(row, conn);
                             }
                             catch (Exception ex)
                             {
@@ -342,8 +338,6 @@ namespace KantarWinService
             {
 
                 MemoYaz("MoniSapCreateDelivery başladı", "", true);
-
-                string BaglantiStr = Baglan.connectionString();
 
                 // Picks only weighings with HES=0, in ANAH order. ordernumber is the guid of the
                 // first QUABEREN_SozlesmeHareket row with the same contract number (ACK), or ''
@@ -563,7 +557,7 @@ namespace KantarWinService
 
                     System.ServiceModel.EndpointAddress endpointAddress = new System.ServiceModel.EndpointAddress(Turl);
 
-                    client = new ZKANTAR_WS_MAINClient((System.ServiceModel.Channels.Binding)basicHttpBinding, endpointAddress);
+                    client = new ZKANTAR_WS_MAINClient(basicHttpBinding, endpointAddress);
                 }
                 else
                 {
@@ -574,7 +568,7 @@ namespace KantarWinService
 
                     System.ServiceModel.EndpointAddress endpointAddress = new System.ServiceModel.EndpointAddress(Turl);
 
-                    client = new ZKANTAR_WS_MAINClient((System.ServiceModel.Channels.Binding)basicHttpBinding, endpointAddress);
+                    client = new ZKANTAR_WS_MAINClient(basicHttpBinding, endpointAddress);
                 }
 
 
@@ -617,7 +611,7 @@ namespace KantarWinService
                         {
                             try
                             {
-                                int vv = new KantarWinService.Tools.helper().CreateDelivery(row, conn);
+                                new helper().CreateDelivery(row, conn);
                             }
                             catch (Exception ex)
                             {
@@ -673,8 +667,6 @@ namespace KantarWinService
 
             try
             {
-
-                string BaglantiStr = Baglan.connectionString();
 
                 // Same selection as the other delivery pass: only HES=0 rows, in ANAH order.
                 string Tsql = "  SELECT \r\n                                        MAK as fisno,\r\n                                        PLK as trucknumber,\r\n                                        CONVERT(VARCHAR, TAR2, 23) as ddate,\r\n                                        SAAT2 as dtime,\r\n                                        CINS as product,\r\n                                        MUS as customer,\r\n                                        KODU1 as productno,\r\n                                        KODU2 as customerno,\r\n                                        ISNULL((select top 1 guid from dbo.QUABEREN_SozlesmeHareket WHERE sozno=ck.ACK),'') as ordernumber,\r\n                                        TART1 as kg1,\r\n                                        TART2 as kg2,\r\n                                        NET as netkg,\r\n                                        GUID as guidstr,\r\n                                        ACK as sozno\r\n                                FROM KNT_CIKIS ck\r\n                                WHERE (1=1) AND (HES=0) ORDER BY ANAH ";
