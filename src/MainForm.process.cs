@@ -276,8 +276,8 @@ namespace KantarWinService
             timerPrint.Stop();
             try
             {
-                Thread aTimer0 = new Thread(Sovosforiba_Eirsaliye_Gonder);
-                aTimer0.Start();
+                Thread th01 = new Thread(Sovosforiba_Eirsaliye_Gonder);
+                th01.Start();
             }
             catch { }
             timerPrint.Start();
@@ -292,7 +292,7 @@ namespace KantarWinService
         /// OnOff is the timer's current state: true stops it and false starts it, so passing
         /// timerPrint.Enabled toggles it. The button then shows the action now available.
         /// </summary>
-        private void TimerStarStop(bool OnOff)
+        private void TimerStartStop(bool OnOff)
         {
             if (OnOff == true)
             {
@@ -335,7 +335,7 @@ namespace KantarWinService
             if (checkLoginForm)
             {
                 datelogin = DateTime.Today.AddDays(1);
-                TimerStarStop(timerPrint.Enabled);
+                TimerStartStop(timerPrint.Enabled);
             }
             else
             {
@@ -475,12 +475,12 @@ namespace KantarWinService
                     {
                         using (SqlConnection conn1 = new SqlConnection(Baglan.connectionString()))
                         {
-                            int result = conn1.Execute(sqlInsert, dv);
+                            conn1.Execute(sqlInsert, dv);
                         }
                     }
                     else
                     {
-                        int result = connection.Execute(sqlInsert, dv);
+                        connection.Execute(sqlInsert, dv);
                     }
                 }
                 catch (Exception ex)
@@ -856,9 +856,9 @@ namespace KantarWinService
             {
                 if (mid16 == 0)
                 {
-                    Thread aTimer0 = new Thread(Sovosforiba_Eirsaliye_Gonder);
-                    aTimer0.Start();
-                    aTimer0.Join();
+                    Thread th01 = new Thread(Sovosforiba_Eirsaliye_Gonder);
+                    th01.Start();
+                    th01.Join();
                 }
             }
             //DBA
