@@ -70,13 +70,12 @@ namespace KantarWinService.Tools
         /// </summary>
         public connection FindUdlFile(connection model)
         {
-            string exepath = (new helper()).ReadExePathFromRegistry("kantarprg");
+            string exepath = ReadExePathFromRegistry("kantarprg");
             try
             {
                 if (model.txtVeritabaniAdi.Trim() == "" && model.txtBaglantiAdi.Trim() == "KantarBaglan")
                 {
-                    string exeFolder = exepath;
-                    string udlPath = exeFolder + "\\BAGLAN.UDL";
+                    string udlPath = exepath + "\\BAGLAN.UDL";
                     string[] lines = File.ReadAllLines(udlPath);
                     string provider_line = "";
                     foreach (var line in lines)
@@ -112,8 +111,7 @@ namespace KantarWinService.Tools
                 }
                 if (model.txtVeritabaniAdi.Trim() == "" && model.txtBaglantiAdi.Trim() == "KantarEkBaglan")
                 {
-                    string exeFolder = exepath;
-                    string udlPath = exeFolder + "\\EKBAGLAN.UDL";
+                    string udlPath = exepath + "\\EKBAGLAN.UDL";
                     string[] lines = File.ReadAllLines(udlPath);
                     string provider_line = "";
                     foreach (var line in lines)
@@ -275,8 +273,8 @@ namespace KantarWinService.Tools
                     };
                     // Dapper's Execute returns the affected row count, so this is 1 for one
                     // inserted or updated row. The selected ID is not read.
-                    int insertedEntryId = cnn.Execute(sql, sqlParameters);
-                    if (insertedEntryId < 1)
+                    int affectedRows = cnn.Execute(sql, sqlParameters);
+                    if (affectedRows < 1)
                     {
                         return 0;
                     }
@@ -286,7 +284,7 @@ namespace KantarWinService.Tools
                         // New rows are inserted with MAK set to an empty string. This gives every
                         // such row a negative placeholder, for example ANAH 57 gets MAK -57.
                         cnn.Execute("UPDATE KNT_GIRIS SET MAK= (-1 * ANAH)  WHERE MAK='' ");
-                        return insertedEntryId;
+                        return affectedRows;
                     }
                 }
                 catch (Exception ex)
@@ -353,14 +351,14 @@ namespace KantarWinService.Tools
                         durum = 0
                     };
                     // Execute returns the affected row count, not the selected id.
-                    int insertedEntryId = cnn.Execute(sql, sqlParameters);
-                    if (insertedEntryId < 1)
+                    int affectedRows = cnn.Execute(sql, sqlParameters);
+                    if (affectedRows < 1)
                     {
                         return 0;
                     }
                     else
                     {
-                        return insertedEntryId;
+                        return affectedRows;
                     }
                 }
                 catch (Exception ex)
