@@ -19,13 +19,13 @@ namespace KantarWinService.Tools
         /// A successful download fills resim1 with the saved file; a failure returns the
         /// PlakaModel unfilled, as ResimDownload does.
         /// </summary>
-        public async Task<PlakaModel> DownloadUrlPictureMain(string imageUrl, string pictureFolder)
+        public async Task<PlakaModel> DownloadUrlPictureMain(string imageUrl, string picturePath)
         {
             PlakaModel plakaModel = new PlakaModel();
             try
             {
-                await DownloadFileUsingHttpWebRequestAsync(imageUrl, pictureFolder);
-                plakaModel.resim1 = pictureFolder;
+                await DownloadFileUsingHttpWebRequestAsync(imageUrl, picturePath);
+                plakaModel.resim1 = picturePath;
             }
             catch (Exception ex)
             {
