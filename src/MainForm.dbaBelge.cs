@@ -221,7 +221,7 @@ namespace KantarWinService
                         List<KNT_CIKIS> results = cn.Query<KNT_CIKIS>(sqlStr, new { pcadi2 = txtkantar.pcadi2.Trim() }).ToList();
                         if (results != null && results.Count > 0)
                         {
-                            using (KantarWinService.UdhbDbaService.UdhbDbaServiceClient client = new KantarWinService.UdhbDbaService.UdhbDbaServiceClient())
+                            using (UdhbDbaServiceClient client = new UdhbDbaServiceClient())
                             {
                                 if (dbaclientsurl.Trim() != "")
                                 {
@@ -248,7 +248,7 @@ namespace KantarWinService
                                     // ACK9 is the reference sent to the service. It is also copied
                                     // to ACK19 and, parsed as a number with 0 as fallback, to
                                     // fIsref.
-                                    string fIsref = item.ack9.Trim();
+                                    string belgeNo = item.ack9.Trim();
 
                                     string pdffile = txtkantar.dba_pdf_konum + "\\" + plk + "-" + ack + ".pdf";
                                     MemoYaz("PLAKA NO :" + plk + "  DBA_BELGE=" + pdffile + "  KONTY=" + ack, "", true, false, cn, 0, 0);
@@ -263,7 +263,7 @@ namespace KantarWinService
 
                                         // The menu runs this on the UI thread, where a WCF call under Mono can hang
                                         // until its timeout; the call itself goes to a pool thread.
-                                        dbaBarkodluBelgeSonuc dbaBarkodluBelgeSonuc = System.Threading.Tasks.Task.Run(() => client.edkBarkodluDbaBelgeRaporIndir(appUser, fIsref)).GetAwaiter().GetResult();
+                                        dbaBarkodluBelgeSonuc dbaBarkodluBelgeSonuc = System.Threading.Tasks.Task.Run(() => client.edkBarkodluDbaBelgeRaporIndir(appUser, belgeNo)).GetAwaiter().GetResult();
                                         // When the result is null, the access to barkodluBelge
                                         // below throws, the inner catch logs it, and the row is
                                         // not updated.
@@ -310,9 +310,9 @@ namespace KantarWinService
                                                 #endregion try4
 
                                                 item.onayack = dbaBarkodluBelgeSonuc.sonucKodu.ToString();//udhb_id
-                                                item.fIsref = StrToInt(fIsref.Trim(), 0);
-                                                item.ack9 = fIsref.Trim();
-                                                item.ack19 = fIsref.Trim();
+                                                item.fIsref = StrToInt(belgeNo.Trim(), 0);
+                                                item.ack9 = belgeNo.Trim();
+                                                item.ack19 = belgeNo.Trim();
                                                 // HES=1 is what makes the row eligible for
                                                 // dbaEpostaGonder, which picks rows with HES=1 and
                                                 // VERM_DK=0.
