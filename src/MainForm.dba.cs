@@ -585,9 +585,7 @@ namespace KantarWinService
                         #region servisYetkiList
                         try
                         {
-                            int adet2 = 0;
                             dbaServisYetkiSorguSonuc snc = ws.dbaServisYetkiSorgula(wsUser);
-                            int sonucKodu = snc.sonucKodu;
                             // The delete runs only when the service returned a list. A call
                             // without a list leaves the previously stored rows in place.
                             if (snc.servisYetkiList != null)

@@ -258,7 +258,6 @@ namespace KantarWinService
                                     {
                                         Application.DoEvents();
 
-                                        int sonucKodu = 0;
                                         string sonucMesaji = "";
 
                                         // The menu runs this on the UI thread, where a WCF call under Mono can hang
@@ -269,7 +268,6 @@ namespace KantarWinService
                                         // not updated.
                                         if (dbaBarkodluBelgeSonuc != null)
                                         {
-                                            sonucKodu = dbaBarkodluBelgeSonuc.sonucKodu;
                                             sonucMesaji = dbaBarkodluBelgeSonuc.sonucMesaji;
                                         }
 

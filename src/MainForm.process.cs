@@ -354,8 +354,7 @@ namespace KantarWinService
 
         private static void Klasor(string path)
         {
-            bool isExists = System.IO.Directory.Exists(path);
-            if (!isExists)
+            if (!System.IO.Directory.Exists(path))
                 System.IO.Directory.CreateDirectory(path);
 
         }
