@@ -670,15 +670,11 @@ namespace KantarWinService
                     string username = txtkantar.dbaclientsusername_prod;
                     string password = (txtkantar.dbasystem == "test") ? txtkantar.dbaclientspassword_test : txtkantar.dbaclientspassword_prod;
                     string dbaURL = (txtkantar.dbasystem == "test") ? txtkantar.dbaclientsurl_test : txtkantar.dbaclientsurl_prod;
-                    int adet = 0;
-                    int hata = 0;
                     SqlConnection.ClearAllPools();
                     using (UdhbDbaServiceClient ws = new UdhbDbaServiceClient())
                     {
                         using (SqlConnection con = new SqlConnection(Baglan.connectionString()))
                         {
-                            string durum = "0";
-                            string tarih = DateTime.Today.ToString("yyyy-MM-dd");
                             if (dbaURL.Trim() != "")
                             {
                                 ws.Endpoint.Address = new EndpointAddress(dbaURL.Trim());
